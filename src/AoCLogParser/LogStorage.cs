@@ -435,7 +435,8 @@ namespace AoCLogParser
                     {
                         for (int i = 0; i < gNPCList.Count; i++)
                         {
-                            if (gNPCList[i].RemoteIndex == EntIndex)//If already have a local copy, return that copy
+                            // Unknown entities count in a list of their own, so the type must match too
+                            if (gNPCList[i].RemoteIndex == EntIndex && gNPCList[i].EntType == GetSqlNpcType(EntType))//If already have a local copy, return that copy
                             {
                                 return i;
                             }

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
-using AoCConstants;
+using static AoCLogParser.AoCConstants;
 using System.IO;
 
 namespace AoCLogParser
@@ -1220,7 +1220,7 @@ namespace AoCLogParser
             if (gLastDateParsed > TempLogItem.EventTime)
             {
                 TempLogItem.EventTime = TempLogItem.EventTime.AddDays(1);
-                gFileDate = TempLogItem.EventTime.ToShortDateString();
+                gFileDate = TempLogItem.EventTime.ToString("d", gCultureInfoNO);
             }
             gLastDateParsed = TempLogItem.EventTime;
             // Drops the closing bracket and the single space after it.
@@ -2565,13 +2565,13 @@ namespace AoCLogParser
         }
 
         /// <summary>
-        /// The date is cut from the file name alone, using the last backslash as the folder
-        /// separator. It returns null when the name does not have the form CombatLog-A-B-C_rest,
+        /// The date is cut from the file name alone, using the last backslash or slash as the
+        /// folder separator. It returns null when the name does not have the form CombatLog-A-B-C_rest,
         /// where A, B and C are numbers.
         /// </summary>
         private String GetLogFileDate(String FileName)
         {
-            Int32 pos = FileName.LastIndexOf("\\");
+            Int32 pos = FileName.LastIndexOfAny(new Char[] { '\\', '/' });
             FileName = FileName.Substring(pos + 1);
             String TempFileDate = "";
             String[] Cutstrings = FileName.Split('-');
@@ -2684,7 +2684,7 @@ namespace AoCLogParser
                     ReturnValue = eDamageType.Poison;
                     break;
                 case "holy":
-                    ReturnValue = eDamageType.Unholy;
+                    ReturnValue = eDamageType.Holy;
                     break;
                 case "fire":
                     ReturnValue = eDamageType.Fire;

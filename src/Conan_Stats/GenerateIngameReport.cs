@@ -271,13 +271,10 @@ namespace Conan_Stats
 
                 string entityName = AoCLogParser.AoCStaticData.GetEntityName(PlayerStats.EntIndex, PlayerStats.EntType);
 
-                // The percentage uses the same expression as the stats, so whether it divides as
-                // integers or as decimals depends on the types of Value and TotalValue. For
-                // example, a value of 250 out of 1000 gives 25 only if the division is done as
-                // decimals.
+                // Worked as decimals, as in the mini window: 250 out of 1000 gives 25.
                 script = script + Position + ") " + entityName +
                 " - " + Utils.GetDamageString(PlayerStats.Value) + " (" +
-                ((PlayerStats.Value / StatsHelper.TotalValue) * 100) + "%)" +
+                Utils.GetDoubleString(((double)PlayerStats.Value / (double)StatsHelper.TotalValue) * 100) + "%)" +
                 "<br>";
 
                 Position++;

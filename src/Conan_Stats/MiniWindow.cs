@@ -3,6 +3,8 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Data;
+using System.Collections;
+using System.Collections.Generic;
 
 
 namespace Conan_Stats
@@ -72,15 +74,23 @@ namespace Conan_Stats
             }
         }
 
-        /// <summary>
-        /// Rebuilds the list box from scratch each time. The data source is detached first so the
-        /// list does not refresh while the new table is being built.
-        /// </summary>
         private void GenerateTopXStats(System.Collections.Generic.List<AoCLogParser.AoCConstants.stLogItem> EventList)
         {
+            FillTopXList(lbEntities, EventList, gCurrentDmgMode, gPartyMembersOnly, gHideHumanPets);
+        }
+
+        /// <summary>
+        /// Rebuilds the list box from scratch each time. The data source is detached first so the
+        /// list does not refresh while the new table is being built. The main window fills its top
+        /// list here too; the rows shown are given back in their order.
+        /// </summary>
+        internal static ArrayList FillTopXList(IconColumnListBox lbEntities, List<AoCLogParser.AoCConstants.stLogItem> EventList,
+            StatsGenTopX.eStatsTopX DmgMode, bool PartyMembersOnly, bool HideHumanPets)
+        {
+            ArrayList ShownStats = new ArrayList();
             StatsGenTopX StatsHelper = new StatsGenTopX();
-            StatsHelper.StatsType = gCurrentDmgMode;
-            StatsHelper.PartyFilter = gPartyMembersOnly;
+            StatsHelper.StatsType = DmgMode;
+            StatsHelper.PartyFilter = PartyMembersOnly;
             StatsHelper.PartyList = MainWindow.gAoCLogParser.PartyMembers;
             StatsHelper.ParseLogs(EventList);
 
@@ -103,7 +113,7 @@ namespace Conan_Stats
                
                 // The party filter is applied inside StatsGenTopX through PartyFilter and
                 // PartyList, but pets are filtered here.
-                if (gHideHumanPets && (PlayerStats.EntType == AoCLogParser.AoCConstants.eEntityType.HumanPet))
+                if (HideHumanPets && (PlayerStats.EntType == AoCLogParser.AoCConstants.eEntityType.HumanPet))
                     continue;
 
                 string entityName = AoCLogParser.AoCStaticData.GetEntityName(PlayerStats.EntIndex, PlayerStats.EntType);
@@ -125,6 +135,7 @@ namespace Conan_Stats
                     Utils.GetDoubleString(PlayerPercent) + "%",
                 };
                 TheTable.Rows.Add(NewItem);
+                ShownStats.Add(PlayerStats);
             }
 
             // Widths are set before the data source, so the columns are sized when the rows bind.
@@ -134,6 +145,7 @@ namespace Conan_Stats
             lbEntities.ColumnWidths[3] = 100;
             lbEntities.DataSource = TheTable;
             lbEntities.ResumeLayout();
+            return ShownStats;
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace Conan_Stats
 
             // Connection to the server starts in Shown rather than here, so the form and its
             // status label exist before the first callback arrives.
-            gServerIP = "203.0.113.6";
+            gServerIP = Properties.Settings.Default.BadLogsServerIP;
             gServerPort = 4800;
             gIsClosing = false;
             gSendtLogs = false;

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using System.Collections;
-using AoCLogParser.AoCConstants;
+using static AoCLogParser.AoCConstants;
 
 namespace Conan_Stats
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using AoCLogParser.AoCConstants;
+using static AoCLogParser.AoCConstants;
 
 namespace Conan_Stats
 {

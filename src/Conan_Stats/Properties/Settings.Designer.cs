@@ -25,6 +25,24 @@ namespace Conan_Stats.Properties {
                 return ((string)(this["conanstatsConnectionString"]));
             }
         }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("203.0.113.6")]
+        public string BadLogsServerIP {
+            get {
+                return ((string)(this["BadLogsServerIP"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://www.statsmaker.example/ConanStats/ConanStatsVersion.txt")]
+        public string UpdateURLs {
+            get {
+                return ((string)(this["UpdateURLs"]));
+            }
+        }
 #pragma warning restore 1591
     }
 }

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using AoCLogParser;
+using Xunit;
+using static AoCLogParser.AoCConstants;
+
+namespace Conan_Stats.Tests
+{
+    public class ParserTests
+    {
+        [Fact]
+        public void ReadsALogAsTheProgramDoes()
+        {
+            Parser LogParser = TestLogs.Read(TestLogs.Fight);
+            List<stLogItem> Items = LogParser.FullLogList;
+
+            Assert.Equal(18, Items.Count);
+            // The date comes from the file name, though the path has '/' separators.
+            Assert.Equal(new DateTime(2010, 5, 14, 21, 3, 10), Items[0].EventTime);
+            Assert.True(Items[0].WasCrit);
+            Assert.Equal(eDamageType.Unholy, Items[0].DamageType);
+            Assert.Equal(2387, Items[0].ActionValue);
+            // "holy damage" is Holy, not Unholy.
+            Assert.Equal(eDamageType.Holy, Items[4].DamageType);
+            Assert.Equal(eEntityType.HumanPet, Items[6].AttackerType);
+
+            // Mira joins through the party aura she heals Hero with; both classes come from the
+            // abilities, Hero's through the numeral in "Sever IV".
+            Assert.Collection(LogParser.PartyMembers,
+                Member => { Assert.Equal("Hero", Member.Name); Assert.Equal(eHumanClasses.Barbarian, Member.Class); },
+                Member => { Assert.Equal("Mira", Member.Name); Assert.Equal(eHumanClasses.PriestOfMitra, Member.Class); });
+
+            // A gap of more than 7 seconds ends an encounter; the item that ends one starts none.
+            Assert.Collection(LogParser.EventsList,
+                Event => { Assert.Equal("Trash 1", Event.EventName); Assert.Equal(new DateTime(2010, 5, 14, 21, 3, 18), Event.EndTime); },
+                Event => { Assert.Equal("Boss Vistrix", Event.EventName); Assert.Equal(new DateTime(2010, 5, 14, 21, 5, 2), Event.StartTime); },
+                Event => Assert.Equal("PVP 3", Event.EventName));
+            Assert.Equal(4, LogParser.GetList(1).Count);
+        }
+
+        [Fact]
+        public void CountsFailedAndSkippedLines()
+        {
+            Parser LogParser = TestLogs.Read(TestLogs.Fight);
+
+            Assert.Equal(21, LogParser.LogReadingStats.LinesReadTotal);
+            Assert.Equal(1, LogParser.LogReadingStats.LinesFailed);
+            Assert.Equal(1, LogParser.LogReadingStats.LinesSkipped);
+            Assert.Equal(new FileInfo(TestLogs.PathOf(TestLogs.Fight)).Length, LogParser.LogReadingStats.TotalSize);
+            Assert.StartsWith("[21:03:19] Something strange happens here. - ", Assert.Single(LogParser.FailedLines));
+        }
+
+        [Fact]
+        public void TimeFilterKeepsTheLinesBetweenItsBounds()
+        {
+            TestLogs.ResetStaticData();
+            Parser LogParser = new Parser();
+            LogParser.CurrentCharName = "Hero";
+            LogParser.SetLogFilterInformation(new DateTime(2010, 5, 14, 21, 5, 0), new DateTime(2010, 5, 14, 21, 5, 6));
+            LogParser.ParseLog(TestLogs.PathOf(TestLogs.Fight));
+
+            // Both bounds are kept.
+            Assert.Equal(5, LogParser.FullLogList.Count);
+            Assert.Equal(new DateTime(2010, 5, 14, 21, 5, 0), LogParser.FullLogList[0].EventTime);
+            Assert.Equal(new DateTime(2010, 5, 14, 21, 5, 6), LogParser.FullLogList[4].EventTime);
+            Assert.Equal(15, LogParser.LogReadingStats.LinesSkippedDueToDate);
+        }
+
+        [Fact]
+        public void LinesAfterMidnightGoToTheNextDay()
+        {
+            Parser LogParser = TestLogs.Read(TestLogs.Midnight);
+
+            Assert.Equal(0, LogParser.LogReadingStats.LinesFailed);
+            Assert.Equal(new DateTime[] {
+                    new DateTime(2010, 5, 14, 23, 59, 58),
+                    new DateTime(2010, 5, 15, 0, 0, 3),
+                    new DateTime(2010, 5, 15, 0, 0, 5) },
+                LogParser.FullLogList.ConvertAll(Item => Item.EventTime));
+        }
+
+        [Theory]
+        [InlineData("Sever IV", eHumanClasses.Barbarian)]
+        [InlineData("Piercing Shot", eHumanClasses.Ranger)]
+        [InlineData("Smite (Rank 2)", eHumanClasses.PriestOfMitra)]
+        [InlineData("Deceit", eHumanClasses.Unkown)]
+        public void ClassComesFromADamagingAbility(string Ability, eHumanClasses Class)
+        {
+            TestLogs.ResetStaticData();
+            stLogItem Item = new stLogItem();
+            Item.AttackerType = eEntityType.Human;
+            Item.AttackerIndex = 3;
+            Item.ActionType = eActionType.Damage;
+            Item.ActionIndex = AoCStaticData.GetAbilityIndex(ref Ability, Ability.GetHashCode());
+            List<stLogItem> Logs = new List<stLogItem> { Item };
+
+            Assert.Equal(Class, AoCStaticData.GetHumanClassFromHostileAbility(ref Logs, 3));
+        }
+    }
+}
