@@ -19,6 +19,7 @@ namespace AoCLogParser
         private Boolean gRealTimeHasFoundLogFile;
         private Boolean gRealTimeLastEventWasForced;
         private String gRealTimeLogFile;
+        private readonly Object gRealTimeLock = new Object();
 
         public Boolean IsMonitoringFileRealTime
         {
@@ -103,21 +104,26 @@ namespace AoCLogParser
         {
             if (e.Name.StartsWith("CombatLog-"))
             {
-                if ((gRealTimeLogFile == null) || (gRealTimeLogFile != e.FullPath))
+                // The watcher can raise changes on several threads at once. They read on from the
+                // last position one at a time, so no line is read twice.
+                lock (gRealTimeLock)
                 {
-                    gRealTimeLogFile = e.FullPath;
-                }
-                RealTimeReadLogFileName(e.FullPath);
+                    if ((gRealTimeLogFile == null) || (gRealTimeLogFile != e.FullPath))
+                    {
+                        gRealTimeLogFile = e.FullPath;
+                    }
+                    RealTimeReadLogFileName(e.FullPath);
 
-                // The party and encounter passes run after every change only when
-                // RealTimeStatsUpdate is set.
-                if (gRealTimeStatsUpdate)
-                {
-                    DoRealTimeStatsUpdate();
-                }
+                    // The party and encounter passes run after every change only when
+                    // RealTimeStatsUpdate is set.
+                    if (gRealTimeStatsUpdate)
+                    {
+                        DoRealTimeStatsUpdate();
+                    }
                 
-                gRealTimeHasFoundLogFile = true;
-                gRealTimeLastUpdateTime = DateTime.Now;
+                    gRealTimeHasFoundLogFile = true;
+                    gRealTimeLastUpdateTime = DateTime.Now;
+                }
             }
         }
 
@@ -907,18 +913,20 @@ namespace AoCLogParser
             DateTime RecentCombat = DateTime.Now;
             stEvents TempEvent = new stEvents();
 
-            // Event IDs restart at 0 on every call.
+            // Event IDs restart at 0 on every call, and go on from the stored encounters when
+            // watching live.
             gNextEventID = 0;
 
             Int32 Start = 0;
-            // When watching live, generation continues from the last log index of the last stored
+            // When watching live, generation continues after the last log index of the last stored
             // encounter, not from the beginning.
             if (gIsMonitoringFileRealTime)
             {
+                gNextEventID = gEventList.Count;
                 if (gEventList.Count > 0)
                 {
                     TempEvent = gEventList[gEventList.Count - 1];
-                    Start = TempEvent.LogIndexes[TempEvent.LogIndexes.Count - 1];
+                    Start = TempEvent.LogIndexes[TempEvent.LogIndexes.Count - 1] + 1;
 
                     // The last encounter of the previous call was closed only because the items
                     // ran out. It is removed, and its items go back to EncounterID -1, so this
@@ -937,6 +945,7 @@ namespace AoCLogParser
                         gNextEventID--;
                         gEventList.RemoveAt(gEventList.Count - 1);
                         gRealTimeLastEventWasForced = false;
+                        Start = TempEvent.LogIndexes[0];
                     }
                 }
             }
@@ -1099,11 +1108,13 @@ namespace AoCLogParser
                 TempEvent.EndTime = gLogItems[IndexOfZeroElement].EventTime;
 
                 SpanDif = (TempEvent.EndTime - TempEvent.StartTime);
-                // The same 2-second minimum applies to the forced last encounter.
+                // The same 2-second minimum applies to the forced last encounter. One dropped is
+                // not stored, so the next call has none to remove.
                 if ((SpanDif.TotalSeconds <= 2) && !PartyMemberDied)
                 {
                     StartedEncounter = false;
                     gNextEventID--;
+                    gRealTimeLastEventWasForced = false;
                     return;
                 }
                 gEventList.Add(TempEvent);

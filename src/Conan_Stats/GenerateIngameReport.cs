@@ -26,7 +26,7 @@ namespace Conan_Stats
         private string gTargetPlayerName;
 
         /// <summary>
-        /// Drops every entity for which IsPartyMember returns -1 when set.
+        /// Drops every entity but the party's humans and the pets when set, as the top list does.
         /// </summary>
         public bool PartyFiler
         {
@@ -263,7 +263,9 @@ namespace Conan_Stats
             for (int i = 0; i < StatsHelper.List.Count; i++)
             {
                 StatsGenTopX.stTopXStats PlayerStats = (StatsGenTopX.stTopXStats)StatsHelper.List[i];
-                if (gPartyOnly && (MainWindow.gAoCLogParser.IsPartyMember(PlayerStats.EntIndex) == -1))
+                // IsPartyMember compares the index alone, and NPCs count from 0 in their own list.
+                if (gPartyOnly && (PlayerStats.EntType != AoCLogParser.AoCConstants.eEntityType.HumanPet) &&
+                    ((PlayerStats.EntType != AoCLogParser.AoCConstants.eEntityType.Human) || (MainWindow.gAoCLogParser.IsPartyMember(PlayerStats.EntIndex) == -1)))
                     continue;
 
                 if (gHidePets && (PlayerStats.EntType == AoCLogParser.AoCConstants.eEntityType.HumanPet))

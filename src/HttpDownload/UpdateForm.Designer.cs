@@ -134,7 +134,7 @@ namespace HttpDownload
             this.bCancel.TabIndex = 1;
             this.bCancel.Text = "&Cancel";
             this.bCancel.UseVisualStyleBackColor = true;
-            this.bCancel.Click += new System.EventHandler(this.bCancel_Click);
+            this.bCancel.Click += new System.EventHandler(this.g_bCancel_Click);
             // 
             // lNewVersion
             // 
@@ -153,7 +153,7 @@ namespace HttpDownload
             this.g_bUpdateNow.TabIndex = 3;
             this.g_bUpdateNow.Text = "Update";
             this.g_bUpdateNow.UseVisualStyleBackColor = true;
-            this.g_bUpdateNow.Click += new System.EventHandler(this.bUpdateNow_Click_1);
+            this.g_bUpdateNow.Click += new System.EventHandler(this.g_bUpdateNow_Click);
             // 
             // bChangeSaveLocation
             // 

@@ -196,12 +196,13 @@ namespace HttpDownload
         #region Private Methods
         private void InvokeErrorInDownload(eErrorTypes DwnError)
         {
+            // Stopped first, so a callback that starts the next download is not stopped with it
+            StopDownload();
+
             if (eCallbackTransferError != null)
             {
                 eCallbackTransferError(eDownloadClientID, DwnError);
             }
-
-            StopDownload();
 
         }
         private void StartDownload()

@@ -22,11 +22,14 @@ namespace Conan_Stats.Tests
 
         public static void ResetStaticData()
         {
+            // The main window reads the user's data file once; what it learnt is cleared here too.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(MainWindow).TypeHandle);
             AoCStaticData.gHumanList.Clear();
             AoCStaticData.gNPCList.Clear();
             AoCStaticData.gUnkownList.Clear();
             AoCStaticData.gAbilityList.Clear();
             AoCStaticData.BuildHashedLists();
+            MainWindow.gAoCLogParser = new Parser();
         }
 
         /// <summary>
