@@ -247,8 +247,11 @@ namespace Conan_Stats
             {
                 if (Tab.Tag is StatsGenTopX.stTopXStats)
                 {
+                    bool WasSelected = (tcMain.SelectedTab == Tab);
                     Tab.Dispose();
-                    AddEntityTab((StatsGenTopX.stTopXStats)Tab.Tag);
+                    TabTextExt NewTab = AddEntityTab((StatsGenTopX.stTopXStats)Tab.Tag);
+                    if (WasSelected)
+                        tcMain.SelectedTab = NewTab;
                 }
             }
         }
