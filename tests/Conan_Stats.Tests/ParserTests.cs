@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using AoCLogParser;
 using Xunit;
 using static AoCLogParser.AoCConstants;
@@ -96,6 +98,37 @@ namespace Conan_Stats.Tests
             List<stLogItem> Logs = new List<stLogItem> { Item };
 
             Assert.Equal(Class, AoCStaticData.GetHumanClassFromHostileAbility(ref Logs, 3));
+        }
+
+        [Fact]
+        public void LiveReadingReadsEachLineOnce()
+        {
+            TestLogs.ResetStaticData();
+            string Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(Folder);
+            string[] Lines = File.ReadAllLines(TestLogs.PathOf(TestLogs.Fight));
+            Parser LogParser = new Parser();
+            LogParser.CurrentCharName = "Hero";
+            LogParser.RealTimeStatsUpdate = true;
+            LogParser.RealTimeParseLogs(Folder);
+            try
+            {
+                // Ten rounds of the fight, each line a change of its own, faster than they are read.
+                List<string> Rounds = new List<string>();
+                for (int Round = 0; Round < 10; Round++)
+                    Rounds.AddRange(Lines.Skip(1));
+                ToolTests.WriteAsTheGame(Path.Combine(Folder, TestLogs.Fight), Rounds);
+
+                Stopwatch Watch = Stopwatch.StartNew();
+                while (LogParser.FullLogList.Count < 180 && Watch.Elapsed.TotalSeconds < 15)
+                    System.Threading.Thread.Sleep(50);
+                System.Threading.Thread.Sleep(1000);
+                Assert.Equal(180, LogParser.FullLogList.Count);
+            }
+            finally
+            {
+                LogParser.StopRealTimeParseLogs();
+            }
         }
     }
 }

@@ -156,6 +156,19 @@ namespace Conan_Stats.Tests
             }
         }
 
+        /// <summary>
+        /// Appends the lines one write each, as the game does, sharing the file with the parser.
+        /// </summary>
+        internal static void WriteAsTheGame(string Log, System.Collections.Generic.IEnumerable<string> Lines)
+        {
+            using (StreamWriter Writer = new StreamWriter(new FileStream(Log, FileMode.Append, FileAccess.Write, FileShare.ReadWrite)))
+            {
+                Writer.AutoFlush = true;
+                foreach (string Line in Lines)
+                    Writer.WriteLine(Line);
+            }
+        }
+
         [Fact]
         public void LiveWatchingReadsWhatTheGameWrites()
         {
@@ -167,16 +180,10 @@ namespace Conan_Stats.Tests
                 Window.StartLiveWatching(GameFolder);
                 try
                 {
-                    File.WriteAllLines(Log, Lines.Take(4));
+                    WriteAsTheGame(Log, Lines.Take(4));
                     Ui.WaitFor(() => MainWindow.gAoCLogParser.FullLogList.Count == 3);
-                    // Line by line, as the game writes; no line is read twice.
-                    foreach (string Line in Lines.Skip(4))
-                    {
-                        File.AppendAllText(Log, Line + Environment.NewLine);
-                    }
-                    Ui.WaitFor(() => MainWindow.gAoCLogParser.FullLogList.Count >= 18);
-                    System.Threading.Thread.Sleep(1000);
-                    Assert.Equal(18, MainWindow.gAoCLogParser.FullLogList.Count);
+                    WriteAsTheGame(Log, Lines.Skip(4));
+                    Ui.WaitFor(() => MainWindow.gAoCLogParser.FullLogList.Count == 18);
 
                     // The window shows them too.
                     Ui.WaitFor(() => ProgramTests.TopList(Window).Length == 3);

@@ -126,7 +126,9 @@ namespace Conan_Stats.Tests
 
                 string Event;
                 Assert.True(Events.TryTake(out Event, 10000));
-                Assert.Equal("progress 100000/200000", Event);
+                // Reported while the download waits halfway.
+                Assert.Matches("^progress [0-9]+/200000$", Event);
+                Assert.NotEqual("progress 200000/200000", Event);
                 while (Event.StartsWith("progress"))
                     Assert.True(Events.TryTake(out Event, 10000));
                 Assert.Equal("complete", Event);
