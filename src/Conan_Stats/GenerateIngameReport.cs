@@ -243,6 +243,8 @@ namespace Conan_Stats
             string script = "";
             StatsGenTopX StatsHelper = new StatsGenTopX();
             StatsHelper.StatsType = ReportType;
+            // Only for the party test below; PartyFilter stays off, so shares are of everyone.
+            StatsHelper.PartyList = MainWindow.gAoCLogParser.PartyMembers;
 
             if (gCurrentEncounter == -1)
                 StatsHelper.ParseLogs(MainWindow.gAoCLogParser.FullLogList);
@@ -263,9 +265,8 @@ namespace Conan_Stats
             for (int i = 0; i < StatsHelper.List.Count; i++)
             {
                 StatsGenTopX.stTopXStats PlayerStats = (StatsGenTopX.stTopXStats)StatsHelper.List[i];
-                // IsPartyMember compares the index alone, and NPCs count from 0 in their own list.
-                if (gPartyOnly && (PlayerStats.EntType != AoCLogParser.AoCConstants.eEntityType.HumanPet) &&
-                    ((PlayerStats.EntType != AoCLogParser.AoCConstants.eEntityType.Human) || (MainWindow.gAoCLogParser.IsPartyMember(PlayerStats.EntIndex) == -1)))
+                // The top list's own test, with the type: the parser's compares the index alone.
+                if (gPartyOnly && !StatsHelper.IsPartyMember(PlayerStats.EntIndex, PlayerStats.EntType))
                     continue;
 
                 if (gHidePets && (PlayerStats.EntType == AoCLogParser.AoCConstants.eEntityType.HumanPet))

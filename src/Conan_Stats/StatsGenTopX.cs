@@ -381,7 +381,7 @@ namespace Conan_Stats
         /// Humans are matched by EntIndex against PartyList; an empty PartyList lets only pets
         /// through.
         /// </summary>
-        private bool IsPartyMember(int EntIndex, AoCConstants.eEntityType EntType)
+        internal bool IsPartyMember(int EntIndex, AoCConstants.eEntityType EntType)
         {
             if (EntType == AoCConstants.eEntityType.HumanPet)
             {
