@@ -88,6 +88,7 @@ namespace Conan_Stats
         /// </summary>
         internal void OpenLogs(string[] FileNames)
         {
+            liveToolStripMenuItem.Checked = false;
             NewParser();
 
             Cursor = Cursors.WaitCursor;
@@ -113,12 +114,7 @@ namespace Conan_Stats
 
         private void NewParser()
         {
-            if (liveToolStripMenuItem.Checked)
-            {
-                liveToolStripMenuItem.Checked = false;
-                StopLiveWatching();
-            }
-
+            StopLiveWatching();
             gAoCLogParser = new AoCLogParser.Parser();
             gAoCLogParser.CurrentCharName = tbCharName.Text;
             if (cbTimeFilter.Checked)
