@@ -319,16 +319,16 @@ namespace AoCLogParser
                         else
                         {
                             TimeSpan SpanDif = gLogItems[i].EventTime - LastTime;
-                            // A gap of more than 7 seconds closes the segment. The event that
-                            // closed it is counted as its end and does not open a new segment.
-                            // With combat events at 0, 3, 5 and 20 s, the event at 20 closes a
-                            // segment of 20 s, and an event at 22 would start a fresh one.
+                            // A gap of more than 7 seconds closes the segment at the entity's
+                            // last event before it. The event after the gap is checked again as
+                            // the start of the next segment. With combat events at 0, 3, 5 and
+                            // 20 s, a segment of 5 s closes and a new one opens at 20.
                             if (SpanDif.TotalSeconds > 7)
                             {
                                 // not atything we can add, so lets end it
                                 CombatState = false;
-                                LastTime = gLogItems[i].EventTime;
                                 TotalSeconds += (Int32)((LastTime - StartTime).TotalSeconds);
+                                i--;
                             }
                             else
                             {
@@ -851,9 +851,6 @@ namespace AoCLogParser
             TempNewMember.EntIndex = EntIndex;
             TempNewMember.Name = AoCStaticData.GetHumanName(EntIndex);
             TempNewMember.NameHash = TempNewMember.Name.GetHashCode();
-            // The combat time is taken from the items present at the moment of adding and is not
-            // updated afterwards.
-            TempNewMember.FullTimeInCombat = GetTimeInCombat(EntIndex, eEntityType.Human, -1);
             TempNewMember.Class = AoCStaticData.GetHumanClass(EntIndex);
 
             if (TempNewMember.Class == eHumanClasses.Unkown)
@@ -978,8 +975,8 @@ namespace AoCLogParser
                 else
                 {
                     // The item that is more than 7 seconds after the last one closes the
-                    // encounter. It is not added to it, and it is not checked as the start of the
-                    // next one.
+                    // encounter. It is not added to it, and it is checked again as the start of
+                    // the next one.
                     if ((gLogItems[i].EventTime - RecentCombat).TotalSeconds > 7)
                     {
                         foreach (Int32 ElementIndex in TempEvent.LogIndexes)
@@ -1021,6 +1018,7 @@ namespace AoCLogParser
                         {
                             gEventList.Add(TempEvent);
                         }
+                        i--;
                     }
                     else
                     {

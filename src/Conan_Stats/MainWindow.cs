@@ -216,7 +216,7 @@ namespace Conan_Stats
             foreach (stPartyMember Member in PartyMembers)
             {
                 lvParty.Items.Add(new ListViewItem(new string[] { Member.Name, AoCStaticData.GetClassName(Member.Class),
-                    Utils.GetTimeSpanString(Member.FullTimeInCombat) }));
+                    Utils.GetTimeSpanString(gAoCLogParser.GetTimeInCombat(Member.EntIndex, eEntityType.Human, -1)) }));
             }
         }
 

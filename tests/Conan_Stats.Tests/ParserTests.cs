@@ -33,12 +33,16 @@ namespace Conan_Stats.Tests
                 Member => { Assert.Equal("Hero", Member.Name); Assert.Equal(eHumanClasses.Barbarian, Member.Class); },
                 Member => { Assert.Equal("Mira", Member.Name); Assert.Equal(eHumanClasses.PriestOfMitra, Member.Class); });
 
-            // A gap of more than 7 seconds ends an encounter; the item that ends one starts none.
-            Assert.Collection(LogParser.EventsList,
-                Event => { Assert.Equal("Trash 1", Event.EventName); Assert.Equal(new DateTime(2010, 5, 14, 21, 3, 18), Event.EndTime); },
-                Event => { Assert.Equal("Boss Vistrix", Event.EventName); Assert.Equal(new DateTime(2010, 5, 14, 21, 5, 2), Event.StartTime); },
-                Event => Assert.Equal("PVP 3", Event.EventName));
-            Assert.Equal(4, LogParser.GetList(1).Count);
+            // A gap of more than 7 seconds ends an encounter; the item that ends one starts the next.
+            // Unfiltered, the boss's death is in its encounter; Thalia, still unknown, makes the
+            // last one Trash.
+            Assert.Equal(new[] { "Trash 1 - 21:03:10 - 00:08", "Boss Vistrix - 21:05:00 - 00:06", "Trash 3 - 21:07:00 - 00:05" }, TestLogs.Encounters(LogParser));
+            Assert.Equal(5, LogParser.GetList(1).Count);
+
+            // Hero's time in combat ends each segment at the last line before a gap: 8 + 3 + 5 s.
+            // Each of Mira's attacks is more than 7 seconds from her next line.
+            Assert.Equal(TimeSpan.FromSeconds(16), LogParser.GetTimeInCombat(LogParser.PartyMembers[0].EntIndex, eEntityType.Human, -1));
+            Assert.Equal(TimeSpan.Zero, LogParser.GetTimeInCombat(LogParser.PartyMembers[1].EntIndex, eEntityType.Human, -1));
         }
 
         [Fact]

@@ -81,13 +81,13 @@ namespace Conan_Stats.Tests
                 Ui.Find<ComboBox>(Window, "cbStatType").SelectedIndex = (int)StatsGenTopX.eStatsTopX.HealingTaken;
                 Assert.Equal(new[] { "Hero 950 100%" }, TopList(Window));
 
-                // Only the boss encounter: Hero's first hit on the boss ended the trash and is in none.
+                // Only the boss encounter, which Hero's first hit on the boss starts.
                 ComboBox Encounters = Ui.Find<ComboBox>(Window, "cbEncounters");
-                Assert.Equal(new[] { "Everything", "Trash 1 - 21:03:10 - 00:08", "Boss Vistrix - 21:05:02 - 00:03", "PVP 3 - 21:07:02 - 00:03" },
+                Assert.Equal(new[] { "Everything", "Trash 1 - 21:03:10 - 00:08", "Boss Vistrix - 21:05:00 - 00:05", "PVP 3 - 21:07:00 - 00:05" },
                     Encounters.Items.Cast<string>());
                 Encounters.SelectedIndex = 2;
                 Ui.Find<ComboBox>(Window, "cbStatType").SelectedIndex = (int)StatsGenTopX.eStatsTopX.DamageDone;
-                Assert.Equal(new[] { "Mira 800 53.33%", "Vistrix 700 46.66%" }, TopList(Window));
+                Assert.Equal(new[] { "Hero 900 37.5%", "Mira 800 33.33%", "Vistrix 700 29.16%" }, TopList(Window));
             }
         }
 
@@ -106,8 +106,8 @@ namespace Conan_Stats.Tests
                         "Damage taken: 1,320",
                         "Healing done: 0",
                         "Healing taken: 950",
-                        "Time in combat: 03:51",
-                        "Damage per second: 18.99",
+                        "Time in combat: 00:16",
+                        "Damage per second: 274.18",
                         "Melee: 0 in 0 (0 crits), highest hit 0, highest crit 0",
                         "Defence: 1 parries, 0 blocks, 0 dodges, 0 misses",
                         "",
@@ -133,7 +133,7 @@ namespace Conan_Stats.Tests
             using (MainWindow Window = OpenFight())
             {
                 ListView Party = Ui.Find<ListView>(Window, "lvParty");
-                Assert.Equal(new[] { "Hero Barbarian 00:00", "Mira Priest Of Mitra 01:49" },
+                Assert.Equal(new[] { "Hero Barbarian 00:16", "Mira Priest Of Mitra 00:00" },
                     Party.Items.Cast<ListViewItem>().Select(Item => string.Join(" ", Item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(Sub => Sub.Text))));
             }
         }

@@ -47,5 +47,14 @@ namespace Conan_Stats.Tests
             LogParser.DoEncounterGeneration();
             return LogParser;
         }
+
+        /// <summary>
+        /// Each encounter's name, start and length, as the encounter list shows them.
+        /// </summary>
+        public static string[] Encounters(Parser LogParser)
+        {
+            return LogParser.EventsList.ConvertAll(Event => Event.EventName + " - " + Event.StartTime.ToString("HH:mm:ss") + " - " +
+                Utils.GetTimeSpanString(Event.EndTime - Event.StartTime)).ToArray();
+        }
     }
 }

@@ -187,7 +187,10 @@ namespace Conan_Stats.Tests
 
                     // The window shows them too.
                     Ui.WaitFor(() => ProgramTests.TopList(Window).Length == 3);
-                    Assert.Equal(new[] { "Trash 1", "Boss Vistrix", "PVP 3" }, MainWindow.gAoCLogParser.EventsList.Select(Event => Event.EventName));
+                    // The encounters start as when the log is opened. Watching keeps the lines of
+                    // those outside the party, so the boss's death at 21:05:06 is in its encounter.
+                    Assert.Equal(new[] { "Trash 1 - 21:03:10 - 00:08", "Boss Vistrix - 21:05:00 - 00:06", "PVP 3 - 21:07:00 - 00:05" },
+                        TestLogs.Encounters(MainWindow.gAoCLogParser));
                 }
                 finally
                 {
