@@ -436,6 +436,8 @@ namespace AoCLogParser
             ent.Name = EntName;
             ent.NameHash = ent.Name.GetHashCode();
             ent.EntityType = EntType;
+            ent.SqlIndex = (short)gNPCList.Count;
+            gNPCList.Add(ent);
         }
         /// <summary>
         /// Returns the stored SQL index, or -1 when absent. Every gNPCList entry must be an

@@ -161,11 +161,11 @@ namespace AoCLogParser
             //Check if we already have a existing copy
             for (int i = 0; i < gLogTotalsList.Count; i++)
             {
-                if (gLogTotalsList[i].EncounterID == RemoteLogItem.EncounterID && gLogTotalsList[i].AbilityIndex != RemoteLogItem.ActionIndex) { continue; }
+                if (gLogTotalsList[i].EncounterID != RemoteLogItem.EncounterID) { continue; }
                 if (RemoteLogItem.AttackerType != gLogTotalsList[i].EntType) { continue; }
                 if (RemoteLogItem.AttackerIndex != gLogTotalsList[i].EntityIndex) { continue; }
                 if (RemoteLogItem.DamageType != gLogTotalsList[i].DamageType) { continue; }
-                if (gLogTotalsList[i].AbilityIndex != gLogTotalsList[i].AbilityIndex) { continue; }
+                if (gLogTotalsList[i].AbilityIndex != RemoteLogItem.ActionIndex) { continue; }
 
                 //////////////////
                 //We have found a copy:
@@ -200,6 +200,8 @@ namespace AoCLogParser
                 aux_NewItem.EntityIndex = RemoteLogItem.AttackerIndex;
                 aux_NewItem.DamageType = RemoteLogItem.DamageType;
                 aux_NewItem.EncounterID = RemoteLogItem.EncounterID;
+                aux_NewItem.AbilityIndex = (Int16)(RemoteLogItem.ActionIndex);
+                aux_NewItem.ActionType = RemoteLogItem.ActionType;
 
                 //////////////////
                 aux_NewItem.TotalValue = aux_NewItem.TotalValue + RemoteLogItem.ActionValue;

@@ -108,9 +108,14 @@ namespace AoCLogParser
                 // last position one at a time, so no line is read twice.
                 lock (gRealTimeLock)
                 {
+                    // A new log file is read from its beginning, and its lines are counted as those
+                    // of a new file, as in ParseLog.
                     if ((gRealTimeLogFile == null) || (gRealTimeLogFile != e.FullPath))
                     {
                         gRealTimeLogFile = e.FullPath;
+                        gLastRealTimeFileNamePos = 0;
+                        gLogReadingStats.LinesReadTotal += gLogReadingStats.LinesRead;
+                        gLogReadingStats.LinesRead = 0;
                     }
                     RealTimeReadLogFileName(e.FullPath);
 
@@ -143,13 +148,25 @@ namespace AoCLogParser
             gFileDate = GetLogFileDate(FileName);
 
             // Reading resumes at the byte position where the previous read stopped, so only new
-            // lines are parsed. The position is kept across calls and files and is reset in
-            // RealTimeParseLogs and Clear.
+            // lines are parsed. The position is kept across calls and is reset for a new file, in
+            // RealTimeParseLogs and in Clear.
             Sr.BaseStream.Position = gLastRealTimeFileNamePos;
+            Int32 UnreadBytes = 0;
 
             String Line;
             while ((Line = Sr.ReadLine()) != null)
             {
+                // A last line without its line break is still being written by the game.
+                if (Sr.EndOfStream)
+                {
+                    Fs.Position = Fs.Position - 1;
+                    Int32 LastByte = Fs.ReadByte();
+                    if (LastByte != '\n')
+                    {
+                        UnreadBytes = Encoding.UTF8.GetByteCount(Line) + ((LastByte == '\r') ? 1 : 0);
+                        break;
+                    }
+                }
                 try
                 {
                     ParseLogLine(Line);
@@ -161,9 +178,9 @@ namespace AoCLogParser
                 }
             }
 
-            // After reading to the end, the position is the end of the file. This includes a final
-            // line that was still incomplete, which is not read again on the next change.
-            gLastRealTimeFileNamePos = Sr.BaseStream.Position;
+            // After reading to the end, the position is the end of the file, less a final line that
+            // was still incomplete, which is read whole on the next change.
+            gLastRealTimeFileNamePos = Sr.BaseStream.Position - UnreadBytes;
 
             Sr.Close();
             Fs.Close();
@@ -480,7 +497,7 @@ namespace AoCLogParser
 
             GC.Collect();
             // After each file, classes still unknown are guessed from hostile abilities, and any
-            // found are saved to the shared data.
+            // found are saved to the party list and the shared data.
             for (Int32 i = 0; i < gPartyMembers.Count; i++)
             {
                 stPartyMember TempPartyMember = gPartyMembers[i];
@@ -489,6 +506,7 @@ namespace AoCLogParser
                     TempPartyMember.Class = AoCStaticData.GetHumanClassFromHostileAbility(ref gLogItems, TempPartyMember.EntIndex);
                     if (TempPartyMember.Class != eHumanClasses.Unkown)
                     {
+                        gPartyMembers[i] = TempPartyMember;
                         AoCStaticData.SetHumanClass(TempPartyMember.EntIndex, TempPartyMember.Class);
                     }
                 }
@@ -810,6 +828,8 @@ namespace AoCLogParser
                 if (TempPartyMember.Class == eHumanClasses.Unkown)
                 {
                     eHumanClasses NewClass = AoCStaticData.GetHumanClass(TempPartyMember.EntIndex);
+                    TempPartyMember.Class = NewClass;
+                    gPartyMembers[i] = TempPartyMember;
                 }
             }
         }
@@ -979,13 +999,6 @@ namespace AoCLogParser
                     // the next one.
                     if ((gLogItems[i].EventTime - RecentCombat).TotalSeconds > 7)
                     {
-                        foreach (Int32 ElementIndex in TempEvent.LogIndexes)
-                        {
-                            stLogItem TempLogItem = gLogItems[ElementIndex];
-                            TempLogItem.EncounterID = TempEvent.EventID;
-                            gLogItems[ElementIndex] = TempLogItem;
-                        }
-
                         StartedEncounter = false;
                         if (FoundBoss)
                         {
@@ -1008,7 +1021,7 @@ namespace AoCLogParser
 
                         // Encounters lasting 2 seconds or less are dropped unless a party member
                         // died during them. The ID is handed back so that the next encounter
-                        // reuses it.
+                        // reuses it, and only the items of a stored encounter are given its ID.
                         if (((TempEvent.EndTime - TempEvent.StartTime).TotalSeconds <= 2) && !PartyMemberDied)
                         {
                             StartedEncounter = false;
@@ -1016,6 +1029,12 @@ namespace AoCLogParser
                         }
                         else
                         {
+                            foreach (Int32 ElementIndex in TempEvent.LogIndexes)
+                            {
+                                stLogItem TempLogItem = gLogItems[ElementIndex];
+                                TempLogItem.EncounterID = TempEvent.EventID;
+                                gLogItems[ElementIndex] = TempLogItem;
+                            }
                             gEventList.Add(TempEvent);
                         }
                         i--;
@@ -1080,12 +1099,6 @@ namespace AoCLogParser
 
                 gRealTimeLastEventWasForced = true;
                 TimeSpan SpanDif = gLogItems[gLogItems.Count - 1].EventTime - RecentCombat;
-                foreach (Int32 ElementIndex in TempEvent.LogIndexes)
-                {
-                    stLogItem TempLogItem = gLogItems[ElementIndex];
-                    TempLogItem.EncounterID = TempEvent.EventID;
-                    gLogItems[ElementIndex] = TempLogItem;
-                }
 
                 StartedEncounter = false;
                 if (FoundBoss)
@@ -1114,6 +1127,12 @@ namespace AoCLogParser
                     gNextEventID--;
                     gRealTimeLastEventWasForced = false;
                     return;
+                }
+                foreach (Int32 ElementIndex in TempEvent.LogIndexes)
+                {
+                    stLogItem TempLogItem = gLogItems[ElementIndex];
+                    TempLogItem.EncounterID = TempEvent.EventID;
+                    gLogItems[ElementIndex] = TempLogItem;
                 }
                 gEventList.Add(TempEvent);
                 return;
@@ -1536,9 +1555,12 @@ namespace AoCLogParser
                 {
                     throw new Exception("ParseLogItemsStartingWithYou failed to index with IndexOf 'from': " + gOrgLine);
                 }
+                // The attacker is the text before "'s", and the victim is the current character.
                 PosEnd += "from ".Length;
-                gTempEntName = Line.Substring(PosEnd, Line.Length - PosEnd - " attack".Length);
-                SetVictimInfo(gTempEntName, ref TempLogItem);
+                gTempEntName = Line.Substring(PosEnd, Line.IndexOf("'s") - PosEnd);
+                SetAttackerInfo(gTempEntName, ref TempLogItem);
+                TempLogItem.VictimIndex = gCurrentNameIndex;
+                TempLogItem.VictimType = eEntityType.Human;
             }
             else if (Line.StartsWith("suffer "))
             {
@@ -1702,8 +1724,18 @@ namespace AoCLogParser
             if (Line.StartsWith("offhand "))
             {
                 // Your offhand attack hits a vashegyr for 1398.
+                // The ability is "Offhand", the victim stands between the verb and " for ", and
+                // only the value follows.
                 Line = Line.Remove(0, "offhand ".Length);
                 TempLogItem.ActionType = eActionType.OffHandDamage;
+                TempLogItem.DamageType = eDamageType.None;
+                gTempEntName = "Offhand";
+                TempLogItem.ActionIndex = AoCStaticData.GetAbilityIndex(ref gTempEntName, gTempEntName.GetHashCode());
+                Line = Line.Remove(0, Line.IndexOf("hits ") + "hits ".Length);
+                NameIndex = Line.IndexOf(" for ");
+                SetVictimInfo(Line.Substring(0, NameIndex), ref TempLogItem);
+                TempLogItem.ActionValue = Int32.Parse(Line.Substring(NameIndex + " for ".Length).TrimEnd('.'));
+                return;
             }
             else
             {
@@ -1744,8 +1776,9 @@ namespace AoCLogParser
                 gTempEntName = Line.Substring(0, NameIndex);
                 SetVictimInfo(gTempEntName, ref TempLogItem);
 
+                // The value ends at the next space, before any damage word.
                 Line = Line.Remove((Line.Length - 1));
-                TempLogItem.ActionValue = Int32.Parse(Line.Substring(NameIndex + " for ".Length));
+                TempLogItem.ActionValue = Int32.Parse(Line.Substring(NameIndex + " for ".Length).Split(' ')[0]);
             }
             else if (Line.StartsWith("hits "))
             {
@@ -2145,8 +2178,10 @@ namespace AoCLogParser
             }
             else if (NameIndex == 0)
             {
+                // Counted as failed here, so it is not stored or counted again.
                 gLinesFailed.Add(gOrgLine);
                 gLogReadingStats.LinesFailed++;
+                gSkipCurrentLine = true;
                 return;
             }
             else

@@ -86,6 +86,57 @@ namespace Conan_Stats.Tests
                 LogParser.FullLogList.ConvertAll(Item => Item.EventTime));
         }
 
+        static string Describe(stLogItem Item)
+        {
+            return AoCStaticData.GetEntityName(Item.AttackerIndex, Item.AttackerType) + " " + Item.ActionType + " " +
+                AoCStaticData.GetEntityName(Item.VictimIndex, Item.VictimType) + " " + Item.ActionValue + " " + Item.DamageType;
+        }
+
+        [Fact]
+        public void ReadsOwnWeaponVerbOffhandAndAbsorbLines()
+        {
+            Parser LogParser = TestLogs.Read(TestLogs.OwnForms);
+            List<stLogItem> Items = LogParser.FullLogList;
+
+            Assert.Equal("Hero Damage the goblin 2103 Crushing", Describe(Items[0]));
+            Assert.Equal("Jabbing Beam", AoCStaticData.GetAbilityName(Items[0].ActionIndex));
+            Assert.Equal("Hero OffHandDamage the goblin 1398 None", Describe(Items[1]));
+            Assert.Equal("Offhand", AoCStaticData.GetAbilityName(Items[1].ActionIndex));
+            Assert.Equal("the goblin Absorbed Hero 50 None", Describe(Items[2]));
+            // A line that starts with its verb is counted as failed once.
+            Assert.Equal(1, LogParser.LogReadingStats.LinesFailed);
+            Assert.Equal("[22:00:02] hits Hero for 5.", Assert.Single(LogParser.FailedLines));
+        }
+
+        [Fact]
+        public void ADroppedShortEncounterKeepsNoEncounterID()
+        {
+            Parser LogParser = TestLogs.Read(TestLogs.OwnForms);
+
+            // The first three lines last 2 seconds, so only the later fight is an encounter, and
+            // its ID is the one the dropped one handed back.
+            Assert.Equal(new[] { "Trash 1 - 22:00:20 - 00:05" }, TestLogs.Encounters(LogParser));
+            Assert.Equal(new[] { 100, 200 }, LogParser.GetList(LogParser.PartyMembers[0].EntIndex, eEntityType.Human, 0).Select(Item => Item.ActionValue));
+        }
+
+        [Fact]
+        public void PartyMembersGetTheirClassOnceItIsKnown()
+        {
+            TestLogs.ResetStaticData();
+            Parser LogParser = new Parser();
+            LogParser.CurrentCharName = "Hero";
+            LogParser.ParseLog(TestLogs.PathOf(TestLogs.Fight));
+            // Guessed from "Sever IV" after the file.
+            Assert.Equal(eHumanClasses.Barbarian, LogParser.PartyMembers[0].Class);
+
+            LogParser = new Parser();
+            LogParser.CurrentCharName = "Thalia";
+            string Name = "Thalia";
+            AoCStaticData.SetHumanClass(AoCStaticData.GetHumanIndex(ref Name, Name.GetHashCode(), false), eHumanClasses.Ranger);
+            LogParser.DoAbilityTypeCheck();
+            Assert.Equal(eHumanClasses.Ranger, LogParser.PartyMembers[0].Class);
+        }
+
         [Theory]
         [InlineData("Sever IV", eHumanClasses.Barbarian)]
         [InlineData("Piercing Shot", eHumanClasses.Ranger)]

@@ -30,6 +30,11 @@ namespace Conan_Stats.Tests
             Assert.Equal(18, Server.LogList.Count);
             Assert.Equal(Client.LogList[17].EventTime, Server.LogList[17].EventTime);
             Assert.Equal(Client.LogTotalsList.Select(Total => Total.TotalValue), Server.LogTotalsList.Select(Total => Total.TotalValue));
+
+            // A totals row for each of Hero's abilities in each encounter.
+            Assert.Equal(new[] { "Deceit Damage 0 2387", "Sever IV Damage 0 500", "Sever IV Damage 1 900", "Deceit Damage 2 600" },
+                Server.LogTotalsList.Where(Total => Total.EntType == LogStorage.eSqlEntityType.Human && Total.EntityIndex == 0 && Total.AbilityIndex != -1)
+                    .Select(Total => Server.AbilityList[Total.AbilityIndex].Name + " " + Total.ActionType + " " + Total.EncounterID + " " + Total.TotalValue));
         }
 
         [Fact]

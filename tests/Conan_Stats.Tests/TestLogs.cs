@@ -14,6 +14,7 @@ namespace Conan_Stats.Tests
     {
         public const string Fight = "CombatLog-2010-05-14_2103.txt";
         public const string Midnight = "CombatLog-2010-05-14_2359.txt";
+        public const string OwnForms = "CombatLog-2010-05-14_2200.txt";
 
         public static string PathOf(string LogName)
         {

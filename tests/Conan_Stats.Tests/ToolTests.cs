@@ -182,7 +182,11 @@ namespace Conan_Stats.Tests
                 {
                     WriteAsTheGame(Log, Lines.Take(4));
                     Ui.WaitFor(() => MainWindow.gAoCLogParser.FullLogList.Count == 3);
-                    WriteAsTheGame(Log, Lines.Skip(4));
+                    // A line the game has only half written is read once it is whole.
+                    DateTime LastUpdate = MainWindow.gAoCLogParser.RealTimeLastUpdate;
+                    File.AppendAllText(Log, Lines[4].Substring(0, 20));
+                    Ui.WaitFor(() => MainWindow.gAoCLogParser.RealTimeLastUpdate != LastUpdate);
+                    WriteAsTheGame(Log, new[] { Lines[4].Substring(20) }.Concat(Lines.Skip(5)));
                     Ui.WaitFor(() => MainWindow.gAoCLogParser.FullLogList.Count == 18);
 
                     // The window shows them too.
@@ -191,6 +195,13 @@ namespace Conan_Stats.Tests
                     // those outside the party, so the boss's death at 21:05:06 is in its encounter.
                     Assert.Equal(new[] { "Trash 1 - 21:03:10 - 00:08", "Boss Vistrix - 21:05:00 - 00:06", "PVP 3 - 21:07:00 - 00:05" },
                         TestLogs.Encounters(MainWindow.gAoCLogParser));
+
+                    // A new log file is read from its start, its first line included.
+                    int LinesFailed = MainWindow.gAoCLogParser.LogReadingStats.LinesFailed;
+                    WriteAsTheGame(Path.Combine(GameFolder, TestLogs.Midnight),
+                        new[] { "[23:59:50] Logging started" }.Concat(File.ReadAllLines(TestLogs.PathOf(TestLogs.Midnight))));
+                    Ui.WaitFor(() => MainWindow.gAoCLogParser.FullLogList.Count == 21);
+                    Assert.Equal(LinesFailed, MainWindow.gAoCLogParser.LogReadingStats.LinesFailed);
                 }
                 finally
                 {
