@@ -23,6 +23,7 @@ namespace Conan_Stats
             }
 
             string KeyValue = (string) Key.GetValue("LastInstalledClient");
+            Key.Close();
             if (KeyValue == null)
             {
                 return "";

@@ -88,6 +88,12 @@ namespace Conan_Stats
             if (gIsClosing)
                 return;
 
+            if (InvokeRequired)
+            {
+                this.Invoke(new DTClient.OnError(OnTransferError), new object[] { TheError });
+                return;
+            }
+
             bPublish.Enabled = true;
 
             switch (TheError.Details)

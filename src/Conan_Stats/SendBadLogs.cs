@@ -86,10 +86,14 @@ namespace Conan_Stats
 
         /// <summary>
         /// Any disconnect before "BadLogsOk" was received counts as a failed send. gSendtLogs stops
-        /// the error box from appearing after a successful upload.
+        /// the error box from appearing after a successful upload, and gIsClosing when the user
+        /// closed the window.
         /// </summary>
         public void OnDisconnect()
         {
+            if (gIsClosing == true)
+                return;
+
             // Is this the gui thread?
             if (this.InvokeRequired == false)
             {

@@ -320,10 +320,10 @@ namespace Conan_Stats
                             break;
                     }
 
-                    // This block runs for any outgoing action type that carries a DamageType, and
-                    // heals are included. Each type's row is keyed by the enum value and named by
-                    // its ToString.
-                    if (Logs[i].DamageType != AoCConstants.eDamageType.None)
+                    // This block runs for any outgoing action type that carries a DamageType, except
+                    // heals, which count as healing done. Each type's row is keyed by the enum value
+                    // and named by its ToString.
+                    if ((Logs[i].DamageType != AoCConstants.eDamageType.None) && (Logs[i].ActionType != AoCConstants.eActionType.Heal))
                     {                        
                          string TempStr;
                         TempStr = Logs[i].DamageType.ToString();

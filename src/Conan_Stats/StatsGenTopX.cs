@@ -81,11 +81,11 @@ namespace Conan_Stats
 
         /// <summary>
         /// Builds the list chosen by StatsType and then sorts it by Value, highest first.
-        /// gStatsList is never cleared here, so a second call adds onto the rows from the previous
-        /// call while TotalValue starts again from zero.
+        /// Each call starts from an empty list.
         /// </summary>
         public void ParseLogs(List<AoCConstants.stLogItem> Logs)
         {
+            gStatsList.Clear();
             switch(gStatsType)
             {
                 case eStatsTopX.DamageDone: GenerateDmgDoneList(Logs);

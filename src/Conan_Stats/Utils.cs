@@ -119,13 +119,14 @@ namespace Conan_Stats
             int SeperatorStart = Damage.IndexOf('.') + 1;
 
             if (SeperatorStart == 0) // 0 and -1 
-                SeperatorStart = Damage.Length;
+                SeperatorStart = Damage.Length + 1;
 
             if ((Damage.Length - SeperatorStart) >= 2)
                 return Damage;
 
+            // The digits are counted from the decimal point, or from the end.
             int DigitsPassed = 0;
-            for (int i2 = SeperatorStart; i2 > 0; i2--)
+            for (int i2 = SeperatorStart - 1; i2 > 0; i2--)
             {
                 if (DigitsPassed == 3)
                 {

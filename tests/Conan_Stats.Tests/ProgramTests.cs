@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -88,6 +89,41 @@ namespace Conan_Stats.Tests
                 Encounters.SelectedIndex = 2;
                 Ui.Find<ComboBox>(Window, "cbStatType").SelectedIndex = (int)StatsGenTopX.eStatsTopX.DamageDone;
                 Assert.Equal(new[] { "Hero 900 37.5%", "Mira 800 33.33%", "Vistrix 700 29.16%" }, TopList(Window));
+
+                // Read twice, the rows still add up to the total.
+                StatsGenTopX Stats = new StatsGenTopX();
+                Stats.ParseLogs(MainWindow.gAoCLogParser.FullLogList);
+                Stats.ParseLogs(MainWindow.gAoCLogParser.FullLogList);
+                Assert.Equal(Stats.TotalValue, Stats.List.Cast<StatsGenTopX.stTopXStats>().Sum(Row => Row.Value));
+            }
+        }
+
+        [Fact]
+        public void DamageStringsGroupTheThousands()
+        {
+            Assert.Equal("4,387", Utils.GetDamageString(4387));
+            Assert.Equal("1,234", Utils.GetDamageString(1234.0));
+            Assert.Equal("1,234.5", Utils.GetDamageString(1234.5));
+        }
+
+        [Fact]
+        public void AHealWithADamageTypeIsNoDamage()
+        {
+            TestLogs.ResetStaticData();
+            string Ability = "Divine Vigor";
+            stLogItem Heal = new stLogItem();
+            Heal.AttackerType = Heal.VictimType = eEntityType.Human;
+            Heal.VictimIndex = 1;
+            Heal.ActionType = eActionType.Heal;
+            Heal.ActionIndex = AoCStaticData.GetAbilityIndex(ref Ability, Ability.GetHashCode());
+            Heal.ActionValue = 300;
+            Heal.DamageType = eDamageType.Holy;
+            List<stLogItem> Logs = new List<stLogItem> { Heal };
+
+            using (StatsGenEntity Stats = new StatsGenEntity("Mira", eEntityType.Human, 0, ref Logs))
+            {
+                Assert.Equal(0, Stats.TotalDmg);
+                Assert.Equal(300, Stats.TotalHeal);
             }
         }
 
