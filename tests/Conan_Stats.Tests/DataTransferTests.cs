@@ -2,7 +2,9 @@ using System;
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using DataTransfer.Client;
 using DataTransfer.Server;
 using Xunit;
@@ -35,10 +37,11 @@ namespace Conan_Stats.Tests
             }
         }
 
-        static DTServer StartServer(Events ServerEvents, int Port)
+        static DTServer StartServer(Events ServerEvents, int Port, int MaxIdleTime = 15)
         {
             DTServer Server = new DTServer();
             Server.UseUTF8Strings = true;
+            Server.MaxIdleTime = MaxIdleTime;
             Server.CallBackOnConnect = (ID, EndPoint) => ServerEvents.Add("connect " + ID);
             Server.CallBackOnDisconnect = (ID, EndPoint) => ServerEvents.Add("disconnect " + ID);
             Server.CallBackOnError = (ID, Error) => ServerEvents.Add(Error.Details);
@@ -95,6 +98,82 @@ namespace Conan_Stats.Tests
         }
 
         [Fact]
+        public void ServerReadsASizeThatComesInPieces()
+        {
+            Events ServerEvents = new Events();
+            int Port = FreePort();
+            DTServer Server = StartServer(ServerEvents, Port);
+            try
+            {
+                using (TcpClient Raw = new TcpClient("127.0.0.1", Port))
+                {
+                    // The server's size, '!' and "Encrypted:" with its public key.
+                    NetworkStream Stream = Raw.GetStream();
+                    string Hello = "";
+                    while (!Hello.EndsWith("</RSAKeyValue>"))
+                        Hello += (char)Stream.ReadByte();
+                    RSACryptoServiceProvider Rsa = new RSACryptoServiceProvider();
+                    Rsa.FromXmlString(Hello.Substring(Hello.IndexOf("<RSAKeyValue>")));
+                    byte[] Key = Rsa.Encrypt(Encoding.ASCII.GetBytes("ok:" + new string('k', 80)), false);
+
+                    // The size of the key message comes one byte first.
+                    byte[] Size = Encoding.ASCII.GetBytes(Key.Length + "!");
+                    Stream.Write(Size, 0, 1);
+                    Thread.Sleep(300);
+                    Stream.Write(Size, 1, Size.Length - 1);
+                    Stream.Write(Key, 0, Key.Length);
+                    Assert.Equal("connect 0", ServerEvents.Next());
+                }
+            }
+            finally
+            {
+                Server.CloseConnection();
+            }
+        }
+
+        [Fact]
+        public void IdleClientsAreDisconnected()
+        {
+            Events ServerEvents = new Events(), ClientEvents = new Events();
+            int Port = FreePort();
+            DTServer Server = StartServer(ServerEvents, Port, 1);
+            DTClient Client = MakeClient(ClientEvents);
+            try
+            {
+                Client.Connect("127.0.0.1", Port);
+                Assert.Equal("connect", ClientEvents.Next());
+                Assert.Equal("connect 0", ServerEvents.Next());
+
+                Assert.Equal(DTServer.enErrorDetails.ClientIdleToLong, ServerEvents.Next());
+                Assert.Equal("disconnect 0", ServerEvents.Next());
+                Assert.Equal("disconnect", ClientEvents.Next());
+            }
+            finally
+            {
+                Client.CloseConnection();
+                Server.CloseConnection();
+            }
+        }
+
+        [Fact]
+        public void ListeningAgainReleasesTheFirstPort()
+        {
+            int First = FreePort();
+            DTServer Server = StartServer(new Events(), First);
+            try
+            {
+                Server.ListenForConnections("127.0.0.1", FreePort());
+                TcpListener Again = new TcpListener(IPAddress.Loopback, First);
+                Again.Start();
+                Again.Stop();
+            }
+            finally
+            {
+                Server.CloseConnection();
+            }
+        }
+
+        [Fact]
         public void ConnectWhereNothingListensIsRefused()
         {
             Events ClientEvents = new Events();
@@ -119,6 +198,10 @@ namespace Conan_Stats.Tests
             Server.CallBackOnError = (ID, Error) => ServerEvents.Add(Error.Details);
             Server.ListenForConnections("127.0.0.1", FreePort());
             Assert.Equal(DTServer.enErrorDetails.NotAllCallbacksSetup, ServerEvents.Next());
+
+            // With no error callback to report to, a bad network card index throws as above.
+            Exception Thrown = Assert.Throws<Exception>(() => new DTServer().ListenForConnections(-1, FreePort()));
+            Assert.Equal("Setup all the callback before calling Connect", Thrown.Message);
         }
 
         [Fact]

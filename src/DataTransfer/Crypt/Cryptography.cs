@@ -20,7 +20,7 @@ namespace DataTransfer.Crypt
         {
             this.m_KeyLocalPublic = null;
             this.m_BitStrength = _BitStrength;
-            this.g_RSAProviderLocal = new RSACryptoServiceProvider();
+            this.g_RSAProviderLocal = new RSACryptoServiceProvider(_BitStrength);
             this.g_RSAProviderRemote = new RSACryptoServiceProvider();
             this.m_KeyLocalPublic = this.g_RSAProviderLocal.ToXmlString(false);
         }
@@ -32,7 +32,8 @@ namespace DataTransfer.Crypt
             byte[] PlainTextAsBytes = Encoding.ASCII.GetBytes(RawText);
             byte[] EncryptedData = g_RSAProviderRemote.Encrypt(PlainTextAsBytes, DoOAEP_Padding);
 
-            return Encoding.ASCII.GetString(EncryptedData);
+            // Base64 keeps every byte of the cipher text, so it can be decrypted again.
+            return Convert.ToBase64String(EncryptedData);
         }
 
         public byte[] Encrypt(ref Byte[] ByteBuff) //Encrypt Bytes
@@ -47,7 +48,7 @@ namespace DataTransfer.Crypt
         /// <returns>Decrypted data.</returns>
         public string Decrypt(ref String EncrypedData)
         {
-            Byte[] EncryptedDataArray = Encoding.ASCII.GetBytes(EncrypedData);
+            Byte[] EncryptedDataArray = Convert.FromBase64String(EncrypedData);
 
             //Decrypt and Convert Back to String
             return Encoding.ASCII.GetString(g_RSAProviderLocal.Decrypt(EncryptedDataArray, DoOAEP_Padding));

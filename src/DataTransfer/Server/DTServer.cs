@@ -111,7 +111,8 @@ namespace DataTransfer.Server
         /// </summary>
         public DTServer()
         {
-            g_ClientList = new ArrayList();
+            // The listen and clean-up threads change the list while others read it.
+            g_ClientList = ArrayList.Synchronized(new ArrayList());
             g_DTServerInstance = this;
             g_CryptService = new DataTransfer.Crypt.Cryptography(1024);
             g_UseEncryption = true;
@@ -145,6 +146,18 @@ namespace DataTransfer.Server
 
             try
             {
+                // A listener from an earlier call is stopped after its thread, so its socket is
+                // released.
+                if (g_TcpListener != null)
+                {
+                    if (g_ListenThread != null && g_ListenThread.IsAlive)
+                    {
+                        g_ListenThread.Abort();
+                        g_ListenThread.Join();
+                    }
+                    g_TcpListener.Stop();
+                }
+
                 IPAddress TheAddress = IPAddress.Parse(IP);
                 g_TcpListener = new TcpListener(TheAddress, Port);
                 g_TcpListener.Start();
@@ -203,6 +216,11 @@ namespace DataTransfer.Server
             IPHostEntry HostEntry = Dns.GetHostEntry("");
             if (NicIndex >= HostEntry.AddressList.Length || NicIndex < 0)
             {
+                if (g_OnErrorCallback == null)
+                {
+                    throw new Exception("Setup all the callback before calling Connect");
+                }
+
                 stErrorDetail Error = new stErrorDetail();
                 Error.Details = enErrorDetails.NicIndexNotValid;
                 Error.ExtraInformation = g_NoExtraInfo;
@@ -422,15 +440,19 @@ namespace DataTransfer.Server
                 }
 
                 //We need to copy tho list, cause we can't alter the collection we are currently enumerating
-                SrvClient[] TempList = new SrvClient[g_ClientList.Count];
-                g_ClientList.CopyTo(TempList);
+                SrvClient[] TempList;
+                lock (g_ClientList.SyncRoot)
+                {
+                    TempList = new SrvClient[g_ClientList.Count];
+                    g_ClientList.CopyTo(TempList);
+                }
                 
 
                 foreach (SrvClient Client in TempList)
                 {
                     System.TimeSpan TheTime = DateTime.Now - Client.LastWorkTime;
 
-                    if (Client.IsConnected == false || TheTime.Seconds >= g_IdleCleanWaitTime)
+                    if (Client.IsConnected == false || TheTime.TotalSeconds >= g_IdleCleanWaitTime)
                     {
                         stErrorDetail Error = new stErrorDetail();
                         Error.ExtraInformation = g_NoExtraInfo;
@@ -443,6 +465,7 @@ namespace DataTransfer.Server
 
                         g_OnDisconnectCallback(Client.ClientID, Client.RemoteEndPoint);
                         g_ClientList.Remove(Client);
+                        Client.Disconnect();
                    
                         ClientsDeleted = true;
                     }
@@ -478,10 +501,13 @@ namespace DataTransfer.Server
 
         SrvClient GetSrvClient(int ClientID)
         {
-            foreach (SrvClient Client in g_ClientList)
+            lock (g_ClientList.SyncRoot)
             {
-                if (Client.ClientID == ClientID)
-                return Client;
+                foreach (SrvClient Client in g_ClientList)
+                {
+                    if (Client.ClientID == ClientID)
+                    return Client;
+                }
             }
 
             return null;

@@ -48,12 +48,9 @@ namespace DataTransfer.Server
         #region Disconnect
         public void Disconnect()
         {
-
-            if (g_Client.Connected == true)
-            {
-                g_NetworkStream.Close();
-                g_Client.Close();
-            }
+            // Closed also when the remote side has already gone, so the socket is released.
+            g_NetworkStream.Close();
+            g_Client.Close();
         }
         #endregion
 
@@ -131,7 +128,8 @@ namespace DataTransfer.Server
                 MsgSizeBuffer[0] = g_ConstBuffer[0];
                 MsgSizeBuffer[1] = g_ConstBuffer[1];
 
-                int pCount = 2;
+                // The first read can return a single byte.
+                int pCount = g_BytesRec;
              
                 //get command data
                 bool StaID;
@@ -185,6 +183,8 @@ namespace DataTransfer.Server
                     DTServer.DisconnectClient(this);
                     return;
                 }
+                // The bytes read so far were the size; none of the message has been read yet.
+                g_BytesRec = 0;
 
                 g_TempBuffer = new byte[Math.Min(MessageSize, g_ConstBuffer.Length)];
                
@@ -304,6 +304,10 @@ namespace DataTransfer.Server
                 try
                 {
                     g_BytesRec = g_NetworkStream.Read(g_ConstBuffer, 0, MaxSize);
+                }
+                catch (System.IO.IOException e) when (e.InnerException is SocketException)
+                {
+                    throw e.InnerException;
                 }
                 catch
                 {
