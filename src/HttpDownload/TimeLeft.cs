@@ -91,7 +91,8 @@ namespace HttpDownload
             TimeSpan tBytePrSec = g_EndSample.SampleTime - g_StartSample.SampleTime;
             int tSampleMoreThan = (int)tBytePrSec.TotalSeconds;
 
-            if ((g_EndSample.Sample == 0) || (g_StartSample.Sample == 0) || (tSampleMoreThan == 0))
+            // A start sample of zero bytes is kept, as at the start of a download.
+            if ((g_EndSample.Sample == 0) || (tSampleMoreThan == 0))
             {
                 return g_LastBytesPrSec;
             }
@@ -140,17 +141,20 @@ namespace HttpDownload
                 }
 
                 tReturnTime = new TimeSpan(0, 0, g_LastSecoundsSample);
+                g_LastTimeLeftGotten = DateTime.Now;
             }
             else
             {
+                // Only the whole seconds counted down are taken off the time it was gotten, so
+                // calls less than a second apart still count down.
                 tReturnTime = DateTime.Now - g_LastTimeLeftGotten;
                 g_LastSecoundsSample -= (int)tReturnTime.TotalSeconds;
+                g_LastTimeLeftGotten = g_LastTimeLeftGotten.AddSeconds((int)tReturnTime.TotalSeconds);
 
                 tReturnTime = new TimeSpan(0, 0, g_LastSecoundsSample);
             }
 
             g_UpdateTimeLeft = false;
-            g_LastTimeLeftGotten = DateTime.Now;
 
             return tReturnTime;
         }

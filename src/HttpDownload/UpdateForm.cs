@@ -305,6 +305,16 @@ namespace HttpDownload
         {
             gHasWebServerError = true;
             gWebDownloader.StopDownload();
+
+            // The user is told, and can try again or pick another location.
+            BeginInvoke(new MethodInvoker(() =>
+            {
+                bChangeSaveLocation.Enabled = true;
+                g_bUpdateNow.Enabled = true;
+                bIngoreVersion.Enabled = true;
+                bCancel.Text = "&Exit";
+                MessageBox.Show("The update could not be downloaded, please try again later", "Download failed");
+            }));
         }
 
         #endregion

@@ -196,6 +196,9 @@ namespace HttpDownload
         #region Private Methods
         private void InvokeErrorInDownload(eErrorTypes DwnError)
         {
+            // A download that was stopped fails on its way out; that is no error to report.
+            if (gDwnThread != Thread.CurrentThread) return;
+
             // Stopped first, so a callback that starts the next download is not stopped with it
             StopDownload();
 
@@ -245,7 +248,8 @@ namespace HttpDownload
         {
             if (gDownloadedSize == 0) return; //0 bytes downloaded exeption
 
-            this.eCallbackProgressReport(this.eDownloadClientID, gDownloadedSize, gTargetSize);
+            if (this.eCallbackProgressReport != null)
+                this.eCallbackProgressReport(this.eDownloadClientID, gDownloadedSize, gTargetSize);
 
             gTimeLeft.AddSample(gDownloadedSize);
         }
@@ -279,6 +283,9 @@ namespace HttpDownload
             }
 
             ContentDownloadLoop();
+
+            // A failed download was stopped already, and a callback may have started the next one.
+            if (gDwnThread != Thread.CurrentThread) return;
                       
                       
             if (gCallbackTimer != null)  gCallbackTimer.Dispose();
@@ -321,6 +328,12 @@ namespace HttpDownload
 
                 if (SizeCurrentRead == 0)
                 {
+                    // The connection closed before the announced length was read.
+                    if (ConnectFailCount > 50 && gTargetSize != -1 && gTargetSize != gDownloadedSize)
+                    {
+                        InvokeErrorInDownload(eErrorTypes.ErrorDownloading);
+                        return;
+                    }
                     if (ConnectFailCount > 50 || gTargetSize == gDownloadedSize)
                     {
                         break;

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using HttpDownload;
 using SolreRen.AutomaticUpdateChecker;
 using Xunit;
@@ -56,8 +58,12 @@ namespace Conan_Stats.Tests
 
         static WebUpdateCheck.UpdateCheckDone Check(params string[] URLs)
         {
+            return Check(new WebUpdateCheck(), URLs);
+        }
+
+        static WebUpdateCheck.UpdateCheckDone Check(WebUpdateCheck UpdateCheck, string[] URLs)
+        {
             BlockingCollection<WebUpdateCheck.UpdateCheckDone> Done = new BlockingCollection<WebUpdateCheck.UpdateCheckDone>();
-            WebUpdateCheck UpdateCheck = new WebUpdateCheck();
             UpdateCheck.CurrentVersionNumber = "1.0.0.0";
             UpdateCheck.UpdateURLs = URLs;
             UpdateCheck.cbDoneWithCheck = Status => Done.Add(Status);
@@ -83,6 +89,11 @@ namespace Conan_Stats.Tests
                 // The first mirror is down, so the second is asked.
                 Assert.Equal(WebUpdateCheck.UpdateCheckDone.NewExeUpdate, Check(Down, Newer.URL));
                 Assert.Equal(WebUpdateCheck.UpdateCheckDone.NoUpdates, Check(Same.URL));
+
+                // A checker can check again.
+                WebUpdateCheck Checker = new WebUpdateCheck();
+                Assert.Equal(WebUpdateCheck.UpdateCheckDone.NoUpdates, Check(Checker, new[] { Same.URL }));
+                Assert.Equal(WebUpdateCheck.UpdateCheckDone.NoUpdates, Check(Checker, new[] { Same.URL }));
             }
             Assert.Equal(WebUpdateCheck.UpdateCheckDone.ErrorCheckForUpdate, Check(Down, Down));
         }
@@ -134,6 +145,75 @@ namespace Conan_Stats.Tests
                 Assert.Equal("complete", Event);
             }
             Assert.Equal(Content, File.ReadAllBytes(FileName));
+        }
+
+        [Fact]
+        public void DownloadCutShortIsAnError()
+        {
+            // Each request gets half of the announced length, then a pause and the end of the
+            // connection.
+            TcpListener Listener = new TcpListener(IPAddress.Loopback, 0);
+            Listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        using (TcpClient Client = Listener.AcceptTcpClient())
+                        {
+                            NetworkStream Stream = Client.GetStream();
+                            byte[] Buffer = new byte[4096];
+                            string Request = "";
+                            while (!Request.Contains("\r\n\r\n"))
+                                Request += Encoding.ASCII.GetString(Buffer, 0, Stream.Read(Buffer, 0, Buffer.Length));
+                            byte[] Head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 200000\r\nConnection: close\r\n\r\n");
+                            Stream.Write(Head, 0, Head.Length);
+                            Stream.Write(new byte[100000], 0, 100000);
+                            Thread.Sleep(1500);
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    // The listener was stopped.
+                }
+            }) { IsBackground = true }.Start();
+
+            BlockingCollection<string> Events = new BlockingCollection<string>();
+            try
+            {
+                WebDownloader Downloader = new WebDownloader();
+                Downloader.CallbackDownloadComplete = ID => Events.Add("complete");
+                Downloader.CallbackDownloadError = (ID, Error) => Events.Add(Error.ToString());
+                Downloader.StartDownload("http://127.0.0.1:" + ((IPEndPoint)Listener.LocalEndpoint).Port + "/ConanStatsSetup.exe", Path.GetTempFileName());
+
+                string Event;
+                Assert.True(Events.TryTake(out Event, 10000));
+                Assert.Equal("ErrorDownloading", Event);
+            }
+            finally
+            {
+                Listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void UpdateFormTellsOfAFailedDownload()
+        {
+            using (UpdateForm Update = new UpdateForm())
+            using (Ui Answers = new Ui(OpenForm => false))
+            {
+                Update.AddUpdateDownloadMirror("http://127.0.0.1:" + DataTransferTests.FreePort() + "/ConanStatsSetup.exe");
+                Update.Show();
+                Button UpdateNow = Ui.Find<Button>(Update, "g_bUpdateNow");
+                UpdateNow.PerformClick();
+                Assert.False(UpdateNow.Enabled);
+
+                Ui.WaitFor(() => Answers.Messages.Count == 1);
+                Assert.Equal("Download failed", Answers.Messages[0]);
+                Assert.True(UpdateNow.Enabled);
+            }
         }
     }
 }

@@ -212,6 +212,8 @@ namespace SolreRen.AutomaticUpdateChecker
         #region "Private Functions"
         private void cbOnDownloadCompelete(int ClientID)
         {
+            // The next check starts again at the first address.
+            gLastUpdateUrlIndex = 0;
             gWTFP = new WebTextFileParser(System.Text.Encoding.UTF8.GetString(gWebDownloader.GetMemoryBuffer()), ':');
 
             string NewVer = gWTFP.GetItemString("Program Version");
