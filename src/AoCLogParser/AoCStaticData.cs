@@ -500,21 +500,17 @@ namespace AoCLogParser
             return -1;
         }
 
-        private static string gTempString;
         /// <summary>
         /// Index is a position in gNPCList; an out-of-range value throws from the ArrayList.
         /// </summary>
         public static string GetNPCName(int Index)
         {
-            gTempString = ((AoCConstants.stEntityFullName)gNPCList[Index]).Name;
-            return gTempString;
+            return ((AoCConstants.stEntityFullName)gNPCList[Index]).Name;
         }
 
-        private static AoCConstants.eEntityType gTempEntType;
         public static AoCConstants.eEntityType GetNPCType(int Index)
         {
-            gTempEntType = ((AoCConstants.stEntityFullName)gNPCList[Index]).EntityType;
-            return gTempEntType;
+            return ((AoCConstants.stEntityFullName)gNPCList[Index]).EntityType;
         }
 
         /// <summary>
@@ -594,8 +590,7 @@ namespace AoCLogParser
 
         public static string GetAbilityName(int AbilityIndex)
         {
-            gTempString = gAbilityList[AbilityIndex].Name;
-            return gTempString;
+            return gAbilityList[AbilityIndex].Name;
         }
         public static AoCConstants.eAbilityType GetAbilityType(int AbilityIndex)
         {
@@ -644,16 +639,16 @@ namespace AoCLogParser
         /// Shot" stays as is. The reduced name is looked up with the auto-adding GetAbilityIndex,
         /// so a base name never seen before is appended to gAbilityList as a side effect.
         /// </summary>
-        private static AoCConstants.eHumanClasses GetClassFromHostileAbility(int AuraIndex)
+        private static AoCConstants.eHumanClasses GetClassFromHostileAbility(int AbilityIndex)
         {
-            string AbilityName = GetAbilityName(AuraIndex);
+            string AbilityName = GetAbilityName(AbilityIndex);
 
             int pos = AbilityName.IndexOf('(');
             if (pos != -1)
             {
                 // Remove(pos - 1) also cuts the single space expected before '('.
                 AbilityName = AbilityName.Remove(pos - 1);
-                AuraIndex = GetAbilityIndex(ref AbilityName, AbilityName.GetHashCode());
+                AbilityIndex = GetAbilityIndex(ref AbilityName, AbilityName.GetHashCode());
             }
             else
             {
@@ -667,18 +662,16 @@ namespace AoCLogParser
                     {
                         AbilityName = AbilityName.Remove(pos);
                     }
-                    AuraIndex = GetAbilityIndex(ref AbilityName, AbilityName.GetHashCode());
+                    AbilityIndex = GetAbilityIndex(ref AbilityName, AbilityName.GetHashCode());
                 }
                 else
                 {
-                    AuraIndex = GetAbilityIndex(ref AbilityName, AbilityName.GetHashCode());
+                    AbilityIndex = GetAbilityIndex(ref AbilityName, AbilityName.GetHashCode());
                 }
             }
             for (int i = 0; i < gHostileAbilityList.Length; i++)
             {
-                // AbilityIndex is cast so the compare is made as int against the gAbilityList
-                // index.
-                if ((int)gHostileAbilityList[i].AbilityIndex == AuraIndex)
+                if (gHostileAbilityList[i].AbilityIndex == AbilityIndex)
                 {
                     return gHostileAbilityList[i].Class;
                 }
@@ -743,8 +736,7 @@ namespace AoCLogParser
 
         public static string GetHumanName(int Index)
         {
-            gTempString = ((AoCConstants.stEntityHuman)gHumanList[Index]).Name;
-            return gTempString;
+            return ((AoCConstants.stEntityHuman)gHumanList[Index]).Name;
         }
         public static AoCConstants.eHumanClasses GetHumanClass(int Index)
         {
@@ -802,8 +794,7 @@ namespace AoCLogParser
         }
         public static string GetUnkownName(int Index)
         {
-            gTempString = ((AoCConstants.stEntityFullName)gUnkownList[Index]).Name;
-            return gTempString;
+            return ((AoCConstants.stEntityFullName)gUnkownList[Index]).Name;
         }
 
         /// <summary>
@@ -1011,12 +1002,12 @@ namespace AoCLogParser
         /// An index alone is ambiguous, because human, NPC and unknown indexes each count from 0 in
         /// their own list. Both index and type must match.
         /// </summary>
-        public static int GetEntityValueIndex(ref System.Collections.ArrayList NPCList, int EntIndex, AoCConstants.eEntityType VictimType)
+        public static int GetEntityValueIndex(ref System.Collections.ArrayList ValueList, int EntIndex, AoCConstants.eEntityType EntType)
         {
-            for (int i = 0; i < NPCList.Count; i++)
+            for (int i = 0; i < ValueList.Count; i++)
             {
-                AoCConstants.stEntityTypeValue ThisEnt = (AoCConstants.stEntityTypeValue)NPCList[i];
-                if ((ThisEnt.EntIndex == EntIndex) && (ThisEnt.EntType == VictimType))
+                AoCConstants.stEntityTypeValue ThisEnt = (AoCConstants.stEntityTypeValue)ValueList[i];
+                if ((ThisEnt.EntIndex == EntIndex) && (ThisEnt.EntType == EntType))
                     return i;
             }
             return -1;

@@ -241,27 +241,25 @@ namespace AoCLogParser
         /// </summary>
         public byte[] GetCompressedLogs()
         {
-            const char LineSpliter = '|';
-
             string aux_LogLineBuilder = "";
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
 
             AddStringToMemStream(ref ms, "[Humans]" + LineSpliter);
             for (int i = 0; i < gHumansList.Count; i++)
             {
-                AddStringToMemStream(ref ms, gHumansList[i].Name + "," + (Int16)(gHumansList[i].Class) + '|');
+                AddStringToMemStream(ref ms, gHumansList[i].Name + "," + (Int16)(gHumansList[i].Class) + LineSpliter);
             }//End For
 
             AddStringToMemStream(ref ms, "[NPCs]" + LineSpliter);
             for (int i = 0; i < gNPCList.Count; i++)
             {
-                AddStringToMemStream(ref ms, gNPCList[i].Name + "," + (int)(gNPCList[i].EntType) + '|');
+                AddStringToMemStream(ref ms, gNPCList[i].Name + "," + (int)(gNPCList[i].EntType) + LineSpliter);
             }//End For
 
             AddStringToMemStream(ref ms, "[Abilitys]" + LineSpliter);
             for (int i = 0; i < gAbilityList.Count; i++)
             {
-                AddStringToMemStream(ref ms, gAbilityList[i].Name + '|');
+                AddStringToMemStream(ref ms, gAbilityList[i].Name + LineSpliter);
             }//End For
 
             AddStringToMemStream(ref ms, "[Logs:]" + LineSpliter);
@@ -271,7 +269,7 @@ namespace AoCLogParser
                                      gLogList[i].VictimIndex + "," + (int)(gLogList[i].VictimType) + "," +
                                      gLogList[i].ActionIndex + "," + (int)(gLogList[i].ActionType) + "," +
                                      gLogList[i].ActionValue + "," + (int)(gLogList[i].DamageType) + "," +
-                                     gLogList[i].EncounterID + "," + gLogList[i].EventTime + "," + gLogList[i].WasCrit + '|';
+                                     gLogList[i].EncounterID + "," + gLogList[i].EventTime + "," + gLogList[i].WasCrit + LineSpliter;
 
                 AddStringToMemStream(ref ms, aux_LogLineBuilder + LineSpliter);
             }
@@ -284,7 +282,7 @@ namespace AoCLogParser
                                      gLogTotalsList[i].Count + "," + gLogTotalsList[i].CritCount + "," +
                                      gLogTotalsList[i].TotalValue + "," + gLogTotalsList[i].HighestCrit + "," +
                                      gLogTotalsList[i].HighestNormal + "," + (int)(gLogTotalsList[i].DamageType) + "," +
-                                     gLogTotalsList[i].EncounterID + '|';
+                                     gLogTotalsList[i].EncounterID + LineSpliter;
 
                 AddStringToMemStream(ref ms, aux_LogLineBuilder + LineSpliter);
             }

@@ -645,8 +645,6 @@ namespace AoCLogParser
 
                 for (Int32 i = 0; i < gLogItems.Count; i++)
                 {
-                    gLogItems[i] = gLogItems[i];
-
                     if ((gLogItems[i].AttackerType != eEntityType.NPC)
                      && (gLogItems[i].VictimType != eEntityType.NPC)
                      && (gLogItems[i].VictimType != eEntityType.None)
@@ -1237,10 +1235,10 @@ namespace AoCLogParser
             {
                 throw new Exception("Failed to find Date in line: " + gOrgLine);
             }
-            String MiString = Line.Substring(1, DatePos - 1);
+            String TimeString = Line.Substring(1, DatePos - 1);
             // The log line holds only a time of day, so the date comes from the file name
             // (gFileDate) and is parsed with the nb-NO culture, which reads it as day/month/year.
-            TempLogItem.EventTime = DateTime.Parse(gFileDate + " " + MiString, gCultureInfoNO);
+            TempLogItem.EventTime = DateTime.Parse(gFileDate + " " + TimeString, gCultureInfoNO);
             // Times within one file must never go backwards. A time earlier than the previous line
             // means midnight has passed. For example, 23:59:58 followed by 00:00:03 makes the
             // second line one day later, and gFileDate moves forward so that later lines on the
@@ -1306,8 +1304,7 @@ namespace AoCLogParser
                     // from the list appears before the apostrophe, or none appears at all, the
                     // apostrophe marks a possessive.
                     Int32 TempPos = GetIndexOfTextAfterVictimNameOnlyParseLog(ref Line);
-                    Int32 temp2 = TempPos;
-                    if ((TempPos > FappostropePos) || (temp2 == -1))
+                    if ((TempPos > FappostropePos) || (TempPos == -1))
                     {
                         // we found the flag we look for, that means something that starts with a human name
                         gTempEntName = Line.Substring(0, FappostropePos);
@@ -1836,7 +1833,7 @@ namespace AoCLogParser
                 }
                 else
                 {
-                    Boolean TempBool = false;
+                    Boolean FoundSpace = false;
                     // With no " for ", the form is "Name 600." The scan goes back to the last
                     // whitespace and then to the character before it. For example, "PLAYER 600."
                     // gives NameIndex 6.
@@ -1844,11 +1841,11 @@ namespace AoCLogParser
                     {
                         Char TempChar = Line[Index];
 
-                        if ((TempBool == false) && (Char.IsWhiteSpace(TempChar)))
+                        if ((FoundSpace == false) && (Char.IsWhiteSpace(TempChar)))
                         {
-                            TempBool = true;
+                            FoundSpace = true;
                         }
-                        else if ((TempBool) && (Char.IsWhiteSpace(TempChar) == false))
+                        else if ((FoundSpace) && (Char.IsWhiteSpace(TempChar) == false))
                         {
                             NameIndex = (Index + 1);
                             break;
@@ -2617,7 +2614,6 @@ namespace AoCLogParser
         {
             Int32 pos = FileName.LastIndexOfAny(new Char[] { '\\', '/' });
             FileName = FileName.Substring(pos + 1);
-            String TempFileDate = "";
             String[] Cutstrings = FileName.Split('-');
             if (Cutstrings[0] != "CombatLog")
             {
@@ -2649,9 +2645,7 @@ namespace AoCLogParser
 
             // The parts are joined in reverse order for the nb-NO day/month/year parse. For
             // example, CombatLog-2010-05-14_1234.txt gives "14/05/2010".
-            TempFileDate = Cutstrings[3] + '/' + Cutstrings[2] + '/' + Cutstrings[1];
-
-            return TempFileDate;
+            return Cutstrings[3] + '/' + Cutstrings[2] + '/' + Cutstrings[1];
         }
 
         /// <summary>
