@@ -277,7 +277,7 @@ namespace Conan_Stats
                 // Worked as decimals, as in the mini window: 250 out of 1000 gives 25.
                 script = script + Position + ") " + entityName +
                 " - " + Utils.GetDamageString(PlayerStats.Value) + " (" +
-                Utils.GetDoubleString(((double)PlayerStats.Value / (double)StatsHelper.TotalValue) * 100) + "%)" +
+                Utils.GetDoubleString(((double)PlayerStats.Value / StatsHelper.TotalValue) * 100) + "%)" +
                 "<br>";
 
                 Position++;

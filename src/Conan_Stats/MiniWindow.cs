@@ -119,7 +119,7 @@ namespace Conan_Stats
                 string entityName = AoCLogParser.AoCStaticData.GetEntityName(PlayerStats.EntIndex, PlayerStats.EntType);
                 // Worked as decimals: 250 / 1000 * 100 = 25. If TotalValue is 0, this gives NaN or
                 // infinity instead of throwing.
-                double PlayerPercent = (((double)PlayerStats.Value / (double)StatsHelper.TotalValue) * 100);
+                double PlayerPercent = (((double)PlayerStats.Value / StatsHelper.TotalValue) * 100);
                 
                 Bitmap PlayerIcon;
                 if (PlayerStats.EntType == AoCLogParser.AoCConstants.eEntityType.Human)

@@ -37,7 +37,7 @@ namespace Conan_Stats
         /// These defensive counts are not reset in Parse, but Parse only runs from the constructor,
         /// so each one starts at zero.
         /// </summary>
-        private stDefensiveInformation gDefenivePos;
+        private stDefensiveInformation gDefensiveInformation;
         private stAttackInformation gMeleeAttackInfo;       
 
         private int gEntIndex;
@@ -61,7 +61,7 @@ namespace Conan_Stats
             gAttacksList = new ArrayList();
             gHealsList = new ArrayList();
             gDamageTypes = new ArrayList();            
-            gDefenivePos = new stDefensiveInformation();
+            gDefensiveInformation = new stDefensiveInformation();
             gMeleeAttackInfo = new stAttackInformation();            
             Parse(ref Logs2Parse);
         }      
@@ -86,7 +86,7 @@ namespace Conan_Stats
 
         public stDefensiveInformation DefensiveInformation
         {
-            get { return gDefenivePos; }
+            get { return gDefensiveInformation; }
         }
 
         public stAttackInformation Melee
@@ -155,13 +155,13 @@ namespace Conan_Stats
                     switch (Logs[i].ActionType)
                     {
                         case AoCConstants.eActionType.Blocked:
-                            gDefenivePos.Blocked += 1; break;
+                            gDefensiveInformation.Blocked += 1; break;
                         case AoCConstants.eActionType.Dodged:
-                            gDefenivePos.Dodge += 1; break;
+                            gDefensiveInformation.Dodge += 1; break;
                         case AoCConstants.eActionType.Missed:
-                            gDefenivePos.Missed += 1; break;
+                            gDefensiveInformation.Missed += 1; break;
                         case AoCConstants.eActionType.Parried:
-                            gDefenivePos.Parries += 1; break;
+                            gDefensiveInformation.Parries += 1; break;
                     }
 
                     if (Logs[i].ActionType ==  AoCConstants.eActionType.Heal)
@@ -325,9 +325,6 @@ namespace Conan_Stats
                     // and named by its ToString.
                     if ((Logs[i].DamageType != AoCConstants.eDamageType.None) && (Logs[i].ActionType != AoCConstants.eActionType.Heal))
                     {                        
-                         string TempStr;
-                        TempStr = Logs[i].DamageType.ToString();
-                        
                         AttackIndex = GetListIndex(ref gDamageTypes, (int)Logs[i].DamageType);
 
                         if (AttackIndex == -1)
@@ -335,7 +332,7 @@ namespace Conan_Stats
                             AttackInfo = new stAttackInformation();
                             AttackInfo.AttackCount = 0;
                             AttackInfo.Crits = 0;
-                            AttackInfo.Name = TempStr;
+                            AttackInfo.Name = Logs[i].DamageType.ToString();
                             AttackInfo.AbilityIndex = (int)Logs[i].DamageType;
                             AttackIndex = gDamageTypes.Add(AttackInfo);
                         }
@@ -383,13 +380,13 @@ namespace Conan_Stats
         /// <returns></returns>
         private int GetListIndex(ref ArrayList TempList, int AbilityIndex)
         {
-            stAttackInformation tempAttackList;
+            stAttackInformation AttackInfo;
 
             for (int i = 0; i < TempList.Count; i++)
             {
-                tempAttackList = (stAttackInformation)TempList[i];
+                AttackInfo = (stAttackInformation)TempList[i];
 
-                if (tempAttackList.AbilityIndex == AbilityIndex)
+                if (AttackInfo.AbilityIndex == AbilityIndex)
                 {
                     return i;
                 }

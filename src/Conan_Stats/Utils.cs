@@ -99,11 +99,11 @@ namespace Conan_Stats
             string Damage = Dmg.ToString();
 
             int DigitsPassed = 0;
-            for (int i2 = Damage.Length; i2 > 0; i2--)
+            for (int i = Damage.Length; i > 0; i--)
             {
                 if (DigitsPassed == 3)
                 {
-                    Damage = Damage.Insert(i2, ",");
+                    Damage = Damage.Insert(i, ",");
                     DigitsPassed = 0;
                 }
                 DigitsPassed++;
@@ -126,11 +126,11 @@ namespace Conan_Stats
 
             // The digits are counted from the decimal point, or from the end.
             int DigitsPassed = 0;
-            for (int i2 = SeperatorStart - 1; i2 > 0; i2--)
+            for (int i = SeperatorStart - 1; i > 0; i--)
             {
                 if (DigitsPassed == 3)
                 {
-                    Damage = Damage.Insert(i2, ",");
+                    Damage = Damage.Insert(i, ",");
                     DigitsPassed = 0;
                 }
                 DigitsPassed++;
