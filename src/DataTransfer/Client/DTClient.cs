@@ -258,7 +258,7 @@ namespace DataTransfer.Client
                 string HelloText = System.Text.Encoding.ASCII.GetString(Hello);
                 if (HelloText.StartsWith("Encrypted:"))
                 {
-                    Crypt.Cryptography RSA = new Crypt.Cryptography(1024);
+                    Crypt.Cryptography RSA = new Crypt.Cryptography((int)Server.DTServer.enBitStrength.Strength_1024Bit);
                     RSA.KeyRemotePublic = HelloText.Remove(0, "Encrypted:".Length);
 
                     Crypt.SymEncryptionEngine SymCrypt = new Crypt.SymEncryptionEngine(80);

@@ -114,7 +114,7 @@ namespace DataTransfer.Server
             // The listen and clean-up threads change the list while others read it.
             g_ClientList = ArrayList.Synchronized(new ArrayList());
             g_DTServerInstance = this;
-            g_CryptService = new DataTransfer.Crypt.Cryptography(1024);
+            g_CryptService = new DataTransfer.Crypt.Cryptography((int)enBitStrength.Strength_1024Bit);
             g_UseEncryption = true;
             g_MaxWaitTime = 500;
             g_IdleCleanWaitTime = 15;

@@ -132,20 +132,20 @@ namespace DataTransfer.Server
                 int pCount = g_BytesRec;
              
                 //get command data
-                bool StaID;
+                bool FoundSizeEnd;
                 int Count;
                 do
                 {
-                    StaID = false;
+                    FoundSizeEnd = false;
                     for (Count = 0; Count < pCount; Count++)
                     {
-                        if (MsgSizeBuffer[Count] == 33)
+                        if (MsgSizeBuffer[Count] == '!')
                         {
-                            StaID = true;
+                            FoundSizeEnd = true;
                             break;
                         }
                     }
-                    if (StaID) break;
+                    if (FoundSizeEnd) break;
                     
                     
                     if (!GetDataFromBuffer(1))
@@ -320,9 +320,8 @@ namespace DataTransfer.Server
 
                 return (true);
             }
-            catch(ThreadAbortException e) 
+            catch(ThreadAbortException) 
             {
-                string Error = e.Message;
                 g_BytesRec = 0;
                 return (false);
             }
