@@ -88,16 +88,16 @@ namespace HttpDownload
                 return g_LastBytesPrSec;
             }
 
-            TimeSpan tBytePrSec = g_EndSample.SampleTime - g_StartSample.SampleTime;
-            int tSampleMoreThan = (int)tBytePrSec.TotalSeconds;
+            TimeSpan tSampleTime = g_EndSample.SampleTime - g_StartSample.SampleTime;
+            int tSampleSeconds = (int)tSampleTime.TotalSeconds;
 
             // A start sample of zero bytes is kept, as at the start of a download.
-            if ((g_EndSample.Sample == 0) || (tSampleMoreThan == 0))
+            if ((g_EndSample.Sample == 0) || (tSampleSeconds == 0))
             {
                 return g_LastBytesPrSec;
             }
 
-            long tNyBytesPrSec = (long)((g_EndSample.Sample - g_StartSample.Sample) / tSampleMoreThan);
+            long tNyBytesPrSec = (g_EndSample.Sample - g_StartSample.Sample) / tSampleSeconds;
             ClearSampleList();
 
             g_LastBytesPrSec = tNyBytesPrSec;

@@ -33,7 +33,7 @@ namespace HttpDownload
             else
             {
                 Size = Size / 10000000;
-                float tSize = (float)Size / (float)100;
+                float tSize = (float)Size / 100;
 
                 return String.Format("{0} GB", tSize);
             }
@@ -59,7 +59,7 @@ namespace HttpDownload
                 }
                 else
                 {
-                    float tMbPrSec = (float)BytesPrSec / (float)1000;
+                    float tMbPrSec = (float)BytesPrSec / 1000;
                     string tMbString = tMbPrSec.ToString();
                     int tIndex = tMbString.IndexOf(System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
 

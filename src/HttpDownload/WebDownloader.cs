@@ -39,16 +39,16 @@ namespace HttpDownload
         private long gDownloadedSize;
         private System.Net.Cache.HttpRequestCachePolicy gCachePolicy;
 
-        private bool eDoProgressReports;
-        private int eDownloadClientID;
+        private bool gDoProgressReports;
+        private int gDownloadClientID;
                 
         #region Public Methods
         public WebDownloader()
         {
             gDownBuffer = new byte[2048];
-            eDoProgressReports = true;
+            gDoProgressReports = true;
             gTimeLeft = new TimeLeft();
-            eDownloadClientID = 0;
+            gDownloadClientID = 0;
             gIsWorking = false;
             gCachePolicy = new System.Net.Cache.HttpRequestCachePolicy(System.Net.Cache.HttpRequestCacheLevel.Default);
         }
@@ -121,8 +121,8 @@ namespace HttpDownload
 
         public int ClientID
         {
-            get { return eDownloadClientID; }
-            set { eDownloadClientID = value; }
+            get { return gDownloadClientID; }
+            set { gDownloadClientID = value; }
         }
 
         public System.Net.Cache.HttpRequestCachePolicy CachePolicy
@@ -170,8 +170,8 @@ namespace HttpDownload
         /// </summary>
         public bool DoProgressReports
         {
-            get { return this.eDoProgressReports; }
-            set { this.eDoProgressReports = value; }
+            get { return this.gDoProgressReports; }
+            set { this.gDoProgressReports = value; }
         }
 
         public OnProgessCallback CallbackProgress
@@ -204,7 +204,7 @@ namespace HttpDownload
 
             if (eCallbackTransferError != null)
             {
-                eCallbackTransferError(eDownloadClientID, DwnError);
+                eCallbackTransferError(gDownloadClientID, DwnError);
             }
 
         }
@@ -230,7 +230,7 @@ namespace HttpDownload
             gDwnThread.IsBackground = true;
             gDwnThread.Start();
 
-            if (eDoProgressReports == true)
+            if (gDoProgressReports == true)
             {
                 TimerCallback TimerCB = new TimerCallback(this.cbUpdateProgress);
                         
@@ -249,7 +249,7 @@ namespace HttpDownload
             if (gDownloadedSize == 0) return; //0 bytes downloaded exeption
 
             if (this.eCallbackProgressReport != null)
-                this.eCallbackProgressReport(this.eDownloadClientID, gDownloadedSize, gTargetSize);
+                this.eCallbackProgressReport(this.gDownloadClientID, gDownloadedSize, gTargetSize);
 
             gTimeLeft.AddSample(gDownloadedSize);
         }
@@ -297,7 +297,7 @@ namespace HttpDownload
                 gWebRequest.Abort();
                 gWebResponse.Close();
                 if (gIsWorking == true)
-                    eCallbackDownloadComplete(this.eDownloadClientID);
+                    eCallbackDownloadComplete(this.gDownloadClientID);
 
                 StopDownload();
             }
@@ -348,7 +348,7 @@ namespace HttpDownload
 
                 
                 
-                gDownloadedSize += System.Convert.ToInt64(SizeCurrentRead);
+                gDownloadedSize += SizeCurrentRead;
                 ConnectFailCount = 0;
 
                 if (!gIsWorking || (gUseMemoryStream && !gMemStream.CanRead))

@@ -293,20 +293,20 @@ namespace SolreRen.AutomaticUpdateChecker
 
         public WebTextFileParser(string RawContent, char Seperator)
         {
-            string RemovedComment = RawContent.Replace("\r", "");
-            string[] gRawItemText = RemovedComment.Split('\n');
-            gItemName = new string[gRawItemText.Length];
-            gItemText = new string[gRawItemText.Length];
+            string RemovedReturns = RawContent.Replace("\r", "");
+            string[] RawItemText = RemovedReturns.Split('\n');
+            gItemName = new string[RawItemText.Length];
+            gItemText = new string[RawItemText.Length];
 
 
             int SeperatorPos = 0;
-            for (int i = 0; i < gRawItemText.Length; i++ )
+            for (int i = 0; i < RawItemText.Length; i++ )
             {
-                SeperatorPos = gRawItemText[i].IndexOf(Seperator);
+                SeperatorPos = RawItemText[i].IndexOf(Seperator);
                 if (SeperatorPos != -1)
                 {
-                    gItemName[i] = (gRawItemText[i].Substring(0, SeperatorPos)).Trim();
-                    gItemText[i] = (gRawItemText[i].Substring(SeperatorPos + 1)).Trim();
+                    gItemName[i] = (RawItemText[i].Substring(0, SeperatorPos)).Trim();
+                    gItemText[i] = (RawItemText[i].Substring(SeperatorPos + 1)).Trim();
                 }
             }
         }//End WebTextFileParser
